@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Weighted set of barrel entries that CreateHazard draws from.
+/// </summary>
+public class BarrelTuningParameters : RatioParameters<BarrelTuningParameter> {
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class KTPlayController : MonoBehaviour {
+
+	/// <summary>
+	/// Show only logs a message; no overlay is opened.
+	/// </summary>
+	public void Show()
+	{
+		Debug.Log("KTPlayController, Show");
+	}
+}
