@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 using Spine;
 using UnityEngine;
 
@@ -405,10 +404,10 @@ public class Bee : MonoBehaviour
             Destroy(tween);
         }
         //disable action from path
-        var list = GetComponentsInParent<Action>();
+        var list = GetComponentsInParent<Moving>();
         // Parent path actions and all parent and child Animators are disabled, so only the swarm
         // code moves the bee.
-        foreach (Action action in list)
+        foreach (Moving action in list)
         {
             action.IsMoving = false;
         }

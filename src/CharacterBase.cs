@@ -804,7 +804,7 @@ public class CharacterBase : MonoBehaviour
    
     }
 
-    public void AddAnimation(eAnimationPriority index, string anim, bool loop, float delay)
+    public void AddAnimation(eAnimationPriority index, string anim, bool loop, float delay = 0)
     {
         // AddAnimation ignores the priority argument and only checks the name. It queues on track
         // 0 after the current entry, with the given delay.

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Audio;
+using UnityEngine.Apple.ReplayKit;
 
 /// <summary>
 /// Central controller for one run: owns the game state machine, score and coin counters, the active
@@ -1326,7 +1327,7 @@ public class GameController : SingletonBehaviour<GameController>
 		}
 	}
 
-	public void PlaySound(cfgSounds.SoundID soundID, bool loop, int priority)
+	public void PlaySound(cfgSounds.SoundID soundID, bool loop, int priority = 0)
 	{
 		GameObject goGlobal = Singleton<GameManager>.Instance().GetGlobal();
 		if (goGlobal) {

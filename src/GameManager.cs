@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using System;
-using ArabicSupport;
 
 public class GameManager : Singleton<GameManager>
 {

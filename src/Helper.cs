@@ -284,7 +284,7 @@ public static class Helper
         return null;
     }
 
-     public static float ParticleSystemLength(Transform transform)
+     public static float ParticleSystemLength(this Transform transform)
     {
         float length = 0;
 

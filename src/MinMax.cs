@@ -3,6 +3,7 @@ using UnityEngine;
 
 [System.Serializable] 
 public struct MinMax {
+    public static readonly MinMax zero = new MinMax(0, 0);
     [SerializeField]    private float m_min;
     [SerializeField]    private float m_max;
 

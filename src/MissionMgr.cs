@@ -1,4 +1,3 @@
-using Awesome2;
 using System;
 using System.Collections;
 using System.Collections.Generic;

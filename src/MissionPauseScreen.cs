@@ -1,4 +1,3 @@
-using Awesome2;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -62,7 +61,7 @@ public class MissionPauseScreen : MonoBehaviour
     /// have a staged mission are shown again; staged missions beyond the child count find no
     /// objects.
     /// </summary>
-    void _refresh()
+    protected void _refresh()
     {
         // setup default
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Sets x to center + sin(phase) * radius. Rightward legs run the phase from -PI/2 (or 0 at the
 /// start) up to PI/2; leftward legs run it from PI/2 up to 3PI/2.
 /// </summary>
-public class MovePingPongLRSin : Action {
+public class MovePingPongLRSin : Moving {
 
     const string FUN_NAME_TURN_LFET_OVER = "TurnLeftOver";
     const string FUN_NAME_TURN_RIGHT_OVER = "TurnRightOver";

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 
-public class Moving2D : Action, Resettable {
+public class Moving2D : Moving, Resettable {
     [SerializeField]    private MinMax      m_rangeX;
     [SerializeField]    private MinMax      m_rangeY;
     [SerializeField]    private Vector2     m_speed;

@@ -10,7 +10,7 @@ public class Piranha : MonoBehaviour, Moving2DMessageListener
     private float			m_fleeDistance;
 
     [SerializeField]
-    private MinMax			m_fleeSpeedRange = null;
+    private MinMax			m_fleeSpeedRange;
 
     private Vector2 		m_fleeSpeed;
 
@@ -25,18 +25,18 @@ public class Piranha : MonoBehaviour, Moving2DMessageListener
     const string	ANI_NAME_EAT_RIGHT		= "smallfish_fast02";
 
     [SerializeField]
-    private MinMax		m_randomScale = null;
+    private MinMax		m_randomScale;
     [SerializeField]
     private float		m_offsetCharacter;				// 攻击范围在物品碰撞器的坐标方位
 
     [SerializeField]
-    private MinMax		m_speedX = null;				// 随即速度
+    private MinMax		m_speedX;				// 随即速度
     [SerializeField]
-    private MinMax		m_speedY = null;
+    private MinMax		m_speedY;
     [SerializeField]
-    private MinMax		m_rangeX = null;				// 随机活动范围
+    private MinMax		m_rangeX;				// 随机活动范围
     [SerializeField]
-    private MinMax		m_rangeY = null;
+    private MinMax		m_rangeY;
 
     /// <summary>
     /// Tracks which Spine animation pair (left or right) is in use; every animation switch picks

@@ -8,7 +8,7 @@ public class Ratio {
     public const int INVALID_INDEX = -1;
 
     [System.Serializable] private struct Percentage {
-        [SerializeField][Range(0, 100)] private float m_value;
+        [SerializeField][UnityEngine.Range(0, 100)] private float m_value;
         public float Value {
             get { return m_value; }
             set { m_value = Mathf.Clamp(value, 0, 100); } 

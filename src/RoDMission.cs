@@ -21,6 +21,7 @@ public class RoDMission
 		MS_POOL			= 3,
 		MS_PICKED		= 4,
 		MS_INACTIVE		= 5,
+		MS_GOAL			= MS_CURRENT,	// the subclasses' name for the in-progress state
 	}
 
 	[SerializeField]// for IO
@@ -614,7 +615,7 @@ public class RoDMSkipOverBarrel : RoDMission
     private int _numberOfOverBarrel(float endBarrelPosX)
     {
 		int ret = 0;
-		RoomBase roomBase = SingletonBehaviour<GameController>.Instance().GetActiveRoom();
+		RoomBase roomBase = SingletonBehaviour<GameController>.Instance().GetActiveRoom() as RoomBase;
         BarrelRoom barrelRoom = roomBase as BarrelRoom;
         if(barrelRoom == null)
             return 0;

@@ -39,6 +39,10 @@ public class RoomManager: Singleton<RoomManager> {
         UPGRADE_STORY   = 2,
     }
 
+    // Names callers compare UpgradeRes._uc with: no category means nothing was raised (levels at max).
+    public static class UpgradeConst { public const eUpgradeCategory UC_MAX_LEVEL = eUpgradeCategory.UPGRADE_INVALID; }
+    public static class UpgradeCost { public const eUpgradeCategory UC_NON = eUpgradeCategory.UPGRADE_INVALID; }
+
     public struct UpgradeRes
     {
         public bool						_succeed;

@@ -525,7 +525,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
                     List<RoDMission> missions = missionManager.GetStageMissions();
                     for (int i = 0; i < missions.Count; i++)
                     {
-                        if (missions[i].GetState() != eMISSIONSTATE.IN_PROCESS)
+                        if (missions[i].GetState() != RoDMission.RoDMissionState.MS_CURRENT)
                         {
                             continue;
                         }

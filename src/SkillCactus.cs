@@ -22,8 +22,8 @@ public class SkillCactus : GodModeBase {
         m_skillOthers = new List<Renderer>();
 
         List<int> l = new List<int>();
-        l.Add((int)Killer.eDeathCauseEnum.DEATH_CAUSE_CROCODILE);
-        l.Add((int)Killer.eDeathCauseEnum.DEATH_CAUSE_BIRD_KING);
+        l.Add((int)CharacterBase.eCharacterDeathCause.DEATH_CAUSE_CROCODILE);
+        l.Add((int)CharacterBase.eCharacterDeathCause.DEATH_CAUSE_CHASER);   // the chase room's bird king
         m_killerTypeList = l;
 
         List<RoomManager.RoomType> l2 = new List<RoomManager.RoomType>();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RoDJson;
 
 /// <summary>
 /// Saves a drop in the RoomManager list and, one second later, spawns the matching prefab behind

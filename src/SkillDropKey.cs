@@ -1,5 +1,4 @@
 using UnityEngine;
-using RoDJson;
 
 /// <summary>
 /// Drops a key into the tail room with probability m_ratio, by recording it in the RoomManager

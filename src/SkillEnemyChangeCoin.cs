@@ -18,10 +18,8 @@ public class SkillEnemyChangeCoin : SkillBase
 		// Probability of turning an enemy into a coin, 0 to 1; 1 always fires.
 		m_effectProbability = 1.0f; //发动概率
 		List<int> killertypelist = new List<int>();
-		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.CAPSICAN);
-		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.CHASER);
-		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.SPIDER);
-		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.SPIDERWEB);
+		// The capsican, spider and spider-web causes are no longer in eCharacterDeathCause; the chaser remains.
+		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.DEATH_CAUSE_CHASER);
 		m_killerTypeList = killertypelist;
 		//开启技能
 		List<RoomManager.RoomType> effectiveRooms = new List<RoomManager.RoomType>();

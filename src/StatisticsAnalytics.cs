@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.yodo1.analytics;
 using System;
 using System.Text;
 using Yodo1SDKJson;
@@ -28,6 +27,11 @@ public class StatisticsAnalytics : MonoBehaviour
         联通 = 6,
         电信 = 7,
         Paypal = 8
+    }
+
+    public enum RewardSource
+    {
+        VideoAd = 1
     }
 
     public static void ChargeRequest(string orderId, string iapId, double currencyAmount, string currencyType,

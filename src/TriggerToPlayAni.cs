@@ -8,7 +8,7 @@ using UnityEngine;
 public class TriggerToPlayAni : MonoBehaviour {
 
     private Animator m_animator;
-    [SerializeField] private ValuePairs m_tagAndAnimationName;
+    [SerializeField] private SkeletonAnimationsTags m_tagAndAnimationName;
 
     private void Start()
     {

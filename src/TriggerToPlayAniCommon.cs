@@ -9,7 +9,7 @@ public class TriggerToPlayAniCommon : Trigger {
     /// </summary>
     private const string ANI_NAME_SIGN_BOARD_DROP_TUTORIAL = "SignBoardDrop";
     [SerializeField] Animator m_animator;
-    [SerializeField] private ValuePairs m_tagAndAnimationName;
+    [SerializeField] private SkeletonAnimationsTags m_tagAndAnimationName;
 
     RoomBase m_roomBase;
 

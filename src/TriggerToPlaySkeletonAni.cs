@@ -27,6 +27,14 @@ public struct SkeletonAnimationsTags
 
         return new Item();
     }
+
+    /// <summary>
+    /// The animation name for a tag, or null when no entry matches.
+    /// </summary>
+    public string GetNameBaseTargetTag(string tag)
+    {
+        return GetTargetItem(tag).m_animationName;
+    }
 }
 
 [RequireComponent(typeof(SkeletonAnimation))]

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ArabicSupport;
-using Facebook.MiniJSON;
 using UnityEngine.UI;
 
 /// <summary>

@@ -321,6 +321,8 @@ public class UIGacha : MonoBehaviour
 			}
 
 			Yodo1SDK.SetPlayerLevel(Singleton<CharacterManager>.Instance().GetUnlockedCount());
+
+			ShowResult();
 		}
 		else
 		{
@@ -341,6 +343,15 @@ public class UIGacha : MonoBehaviour
 
 	protected virtual void OnSpinFailed()
 	{
+	}
+
+	// Subclasses fill the result panel after calling this.
+	protected virtual void ShowResult()
+	{
+		if (m_resultRoot != null)
+		{
+			m_resultRoot.SetActive(true);
+		}
 	}
 
 	private void SpendCurrency(int count)

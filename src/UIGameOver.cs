@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TKCore;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.SocialPlatforms.GameCenter;
+using UnityEngine.Apple.ReplayKit;
 
 /************************************
     Game Over UI 游戏結束

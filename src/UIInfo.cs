@@ -1,9 +1,9 @@
 using System;
 
-using Yodo1;
 
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Apple.ReplayKit;
 
 /// <summary>
 /// HUD for the runner: swaps the main-room (MR), gameplay (GP) and game-over (GO) panels, mirrors
@@ -298,7 +298,7 @@ public class UIInfo : MonoBehaviour {
 	/// Interactable state, visibility and isEnablePause change together. Nothing changes at all if
 	/// the button is missing.
 	/// </summary>
-	public void EnablePause (bool enable) {
+	public void EnablePause (bool enable = true) {
 		if (PauseButton != null && PauseButton.gameObject != null) {
 			PauseButton.interactable = enable;
             PauseButton.gameObject.SetActive(enable);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Yodo1;
 
 public class UIInfoGoogle : MonoBehaviour
 {

@@ -1,0 +1,9 @@
+/// <summary>
+/// Hazard tier of a room, chosen by the difficulty curve.
+/// </summary>
+public enum eDifficulty
+{
+    EASY,
+    MEDIUM,
+    HARD,
+}
