@@ -80,5 +80,7 @@ namespace UnityEngine
 
         public string text { get { return new System.Text.UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
         public byte[] bytes { get { return m_bytes; } }
+
+        public override string ToString() { return text; }
     }
 }
