@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Object: name, instance id, Unity's null check for destroyed objects, Destroy and the Find*OfType lookups.
+// Stands in for UnityEngine.Object: name, instance id, Unity's null check for destroyed objects, Destroy and FindObjectOfType.
 using System;
 using System.Collections.Generic;
 
