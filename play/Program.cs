@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// The start: does what the game's first scene holds (a camera tagged MainCamera with an AudioSource,
 /// an EventSystem, a GameObject carrying Main) and runs the stand-in engine's frame loop, one typed
-/// line at a time: wait SECONDS | tap | hold SECONDS | key NAME | click PATH | pause SECONDS | show | quit.
+/// line at a time: wait SECONDS | tap | hold SECONDS | key NAME | click PATH | drag PATH DX | pause SECONDS | show | quit.
 /// </summary>
 public static class Program
 {
@@ -63,7 +63,7 @@ public static class Program
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.RunFor(Seconds(arg));
+                    EngineLoop.RunFor(Number(arg));
                     break;
                 case "tap":
                     EngineLoop.SetTouch(true, new Vector2(Screen.width / 2f, Screen.height / 2f));
@@ -73,7 +73,7 @@ public static class Program
                     break;
                 case "hold":
                     EngineLoop.SetTouch(true, new Vector2(Screen.width / 2f, Screen.height / 2f));
-                    EngineLoop.RunFor(Seconds(arg));
+                    EngineLoop.RunFor(Number(arg));
                     EngineLoop.SetTouch(false, new Vector2(Screen.width / 2f, Screen.height / 2f));
                     EngineLoop.Frame(EngineLoop.FrameTime);
                     break;
@@ -89,10 +89,20 @@ public static class Program
                         EngineLoop.Click(target);
                     EngineLoop.Frame(EngineLoop.FrameTime);
                     break;
+                case "drag":
+                    // drag PATH DX: drags the UI object at that path sideways by DX.
+                    int cut = arg.LastIndexOf(' ');
+                    GameObject dragged = cut > 0 ? GameObject.Find(arg.Substring(0, cut)) : null;
+                    if (dragged == null)
+                        output.WriteLine("no active object at " + arg);
+                    else
+                        EngineLoop.Drag(dragged, new Vector2(Number(arg.Substring(cut + 1)), 0));
+                    EngineLoop.Frame(EngineLoop.FrameTime);
+                    break;
                 case "pause":
                     // The app goes to the background for that much wall-clock time, as a phone does.
                     EngineLoop.ApplicationPause(true);
-                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Seconds(arg)));
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Number(arg)));
                     EngineLoop.ApplicationPause(false);
                     EngineLoop.Frame(EngineLoop.FrameTime);
                     break;
@@ -112,7 +122,7 @@ public static class Program
         EngineLoop.Quit();
     }
 
-    static float Seconds(string arg)
+    static float Number(string arg)
     {
         return float.Parse(arg, CultureInfo.InvariantCulture);
     }

@@ -108,6 +108,8 @@ public class Barrel : MonoBehaviour
         m_character.SetAnimation("stand", true);
 
 
+        // A kinematic body keeps moving at its velocity, so the run speed is dropped first.
+        m_character.CRigidbody.velocity = Vector2.zero;
         m_character.CRigidbody.isKinematic = true;
         m_character.SetGravityScale(0f);
 

@@ -58,6 +58,14 @@ public class BoxingRing : RoomBase
         }
     }
 
+    /// <summary>
+    /// The tier's hazards stand in the ring under its hazard creater.
+    /// </summary>
+    protected override void LoadHazards(Difficulty difficulty)
+    {
+        difficulty.HazardCreater.SetActive(true);
+    }
+
     public override void OnEnterActionZone()
     {
         base.OnEnterActionZone();

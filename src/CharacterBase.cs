@@ -1355,6 +1355,8 @@ public class CharacterBase : MonoBehaviour
 
     #region Event
     private void OnTriggerEnter2D(Collider2D other) {
+        // Skills on the character that react to what it touches (improve coin, eat fish/killer, effect killer).
+        gameObject.SendMessage("OnTriggerCall", other, SendMessageOptions.DontRequireReceiver);
         if (other.CompareTag("AnimTrigger"))
         {
             if (m_characterState == eCharacterState.STATE_RUNNING)

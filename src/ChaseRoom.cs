@@ -20,10 +20,39 @@ public class ChaseRoom : RoomBase
         CameraFollow.ZoomOut(size, m_cameraSmoothTime);
     }
 
+    /// <summary>
+    /// The tier's hazard creater places the dog behind the entrance; the room's reset removes it.
+    /// </summary>
+    protected override void LoadHazards(Difficulty difficulty)
+    {
+        GameObject creater = Instantiate(difficulty.HazardCreater) as GameObject;
+        creater.transform.SetParent(transform);
+        creater.transform.position = difficulty.HazardCreater.transform.position;
+        creater.SetActive(true);
+        creater.GetComponent<HazardCreater>().Create();
+        m_hazardGameObjects.Add(creater);
+    }
+
+    /// <summary>
+    /// The dog sets off at the tier's pace when the player enters the action zone.
+    /// </summary>
+    public override void OnEnterActionZone()
+    {
+        base.OnEnterActionZone();
+        foreach (Chaser chaser in GetComponentsInChildren<Chaser>())
+        {
+            chaser.SetDifficulty(GetDifficulty());
+        }
+    }
+
     public override void OnExitActionZone()
     {
         base.OnExitActionZone();
         CameraFollow.ZoomIn();
+        foreach (Chaser chaser in GetComponentsInChildren<Chaser>())
+        {
+            chaser.Stop();
+        }
     }
 
     public override void OnTouch(Vector3 position)

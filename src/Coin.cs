@@ -103,6 +103,11 @@ public class Coin : MonoBehaviour
     /// </summary>
     public void ReplaceCoin(string typeName)
     {
+        // A coin already collected is back in the pool and stays there.
+        if (m_isCollected)
+        {
+            return;
+        }
         PoolManager pool = SingletonBehaviour<PoolManager>.Instance();
         Coin coin = pool.NewCoin(typeName);
         if (coin == null)

@@ -697,6 +697,7 @@ public class GameController : SingletonBehaviour<GameController>
 		// Tears down the run and rebuilds everything only after UpdateRoomAssets calls back. Init,
 		// GameBegin and the main room's OnBackToRoom run inside that callback.
 		CancelInvoke ("SyncEnterActionZone");
+		StopCoroutine ("EnterRoom");
 		if (m_character) {
 			Destroy(m_character.gameObject);
 		}
@@ -865,8 +866,8 @@ public class GameController : SingletonBehaviour<GameController>
             Global.PassRoomCount = 0;
 
 			DifficultyCurve.Data data = SingletonBehaviour<DifficultyCurve>.Instance().Get(SingletonBehaviour<RoomLoader>.Instance().m_difficultyCurveNextIndex);
-            // roomInfo is used here without the null check made above.
-            StatisticsAnalytics.CustomEvent("Death_Room_" + roomInfo.m_enName + "_" + data.Difficulty);
+            // Transition and reward rooms have no room info, so a death there sends no room event.
+            if (roomInfo != null) StatisticsAnalytics.CustomEvent("Death_Room_" + roomInfo.m_enName + "_" + data.Difficulty);
 			EnterBatterySaving();
 		}
 	}

@@ -71,6 +71,11 @@ public class MineCart : MonoBehaviour
         {
             return;
         }
+        // The seated rider keeps its run velocity, so it is held on the seat each step.
+        if (m_rider)
+        {
+            m_rider.transform.localPosition = Vector3.zero;
+        }
         if (m_rigidbody && !m_rigidbody.isKinematic)
         {
             m_rigidbody.velocity = new Vector2(m_speed, m_rigidbody.velocity.y);

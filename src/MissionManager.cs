@@ -261,6 +261,9 @@ public class MissionManager : MonoBehaviour {
             InitMissionCFG();
             LoadAll();
             InitMissionPool();
+            InstantiateMissions();
+            initMissions();
+            initCurrentMissions();
             m_initialized = true;
             // 开始接收事件背包事件
             Singleton<PlayerEventMgr>.Instance().onSendEvent = new Action<PlayerEventParam>(this.OnGetPlayerEvent);
@@ -494,6 +497,7 @@ public class MissionManager : MonoBehaviour {
 
     public void OnGetPlayerEvent(PlayerEventParam ep)
     {
+        OnPlayerEvent(ep);
     }
 
     /// <summary>

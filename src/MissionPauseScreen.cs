@@ -92,7 +92,7 @@ public class MissionPauseScreen : MonoBehaviour
         GameObject global = Singleton<GameManager>.Instance().GetGlobal();
         if (global)
         {
-            MissionMgr mm = global.GetComponent<MissionMgr>();
+            MissionManager mm = global.GetComponent<MissionManager>();
             if (mm)
             {
 

@@ -13,7 +13,7 @@ public class SkillDropGift : SkillBase
     // Use this for initialization
     void Start()
     {
-       
+        Init();
     }
 
     /// <summary> one-shot </summary>

@@ -18,7 +18,7 @@ public class SkillEnemyChangeCoin : SkillBase
 		// Probability of turning an enemy into a coin, 0 to 1; 1 always fires.
 		m_effectProbability = 1.0f; //发动概率
 		List<int> killertypelist = new List<int>();
-		// The capsican, spider and spider-web causes are no longer in eCharacterDeathCause; the chaser remains.
+		// CAPSICAN, SPIDER and SPIDERWEB have no eCharacterDeathCause member; the chaser does.
 		killertypelist.Add((int)CharacterBase.eCharacterDeathCause.DEATH_CAUSE_CHASER);
 		m_killerTypeList = killertypelist;
 		//开启技能

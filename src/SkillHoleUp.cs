@@ -17,7 +17,7 @@ public class SkillHoleUp : SkillBase
 	
 	void Start()
 	{
-		m_host = GetComponent<CharacterBase>();
+		Init();
 	}
 	
 	private void Init() {

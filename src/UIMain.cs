@@ -103,8 +103,13 @@ public class UIMain : MonoBehaviour
     public void ClickBtnPlay()
     {
         MainRoom mainRoom = MainRoom;
-        if (mainRoom != null)
+        // A locked character on the stage opens the purchase popup instead; otherwise the staged
+        // character is spawned in the lab (if it is not the one there) and runs.
+        if (mainRoom != null && mainRoom.charStage.CheckCharIsUnlock())
+        {
+            mainRoom.charStage.CreateCharInGame();
             mainRoom.StartGame();
+        }
     }
 
     /// <summary>

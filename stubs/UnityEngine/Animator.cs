@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         public float time;
         public string functionName = "";
+        public string stringParameter = "";
     }
 
     public class AnimationClip : Object
@@ -58,7 +59,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         // Prefab authoring, since clips have no files here: the controller's clips (the first is the entry state), e.g.
-        // "m_clips": [ { "name": "Roulette", "length": 3, "events": [ { "time": 2.9, "functionName": "OnHit" } ] } ].
+        // "m_clips": [ { "name": "Roulette", "length": 3, "events": [ { "time": 2.9, "functionName": "OnHit" } ] } ]
+        // (an event's "stringParameter" is passed to its function).
         [Serializable]
         class ClipSpec
         {
@@ -138,6 +140,9 @@ namespace UnityEngine
         // Back to the entry state at its start.
         public void Rebind() { m_state = null; m_time = 0f; m_fromTrigger = false; }
 
+        // As in Unity, an animator that is disabled goes back to its entry state, so it plays again when re-enabled.
+        void OnDisable() { Rebind(); }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             float len = LengthOf(State);
@@ -165,7 +170,7 @@ namespace UnityEngine
                     bool hit = (t > from || (from == 0f && t == 0f)) && t <= to;
                     if (!hit && loop) for (float k = len; k <= to && !hit; k += len) hit = t + k > from && t + k <= to;
                     if (hit && !string.IsNullOrEmpty(e.functionName))
-                        gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                        gameObject.SendMessage(e.functionName, string.IsNullOrEmpty(e.stringParameter) ? null : e.stringParameter, SendMessageOptions.DontRequireReceiver);
                     if (State != state) return;
                 }
             }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip, AudioListener and UnityEngine.Audio.AudioMixerGroup: sound state without output.
+// Stand-in for UnityEngine.AudioSource, AudioClip, AudioListener and UnityEngine.Audio.AudioMixerGroup: sound state without output (the screen print names what plays).
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,7 @@ namespace UnityEngine
     }
 
     // Playback time runs on unscaled game time; a clip that does not loop stops after its length (divided by the pitch).
-    public class AudioSource : Behaviour
+    public class AudioSource : Behaviour, IScreenText
     {
         public AudioClip clip;
         public bool loop;
@@ -81,6 +81,9 @@ namespace UnityEngine
             m_startedAt = Time.unscaledTime - m_pausedAt;
             m_paused = false;
         }
+
+        // The screen print names the clip while it plays, and says so when it is not heard (its volume or the listener's is 0).
+        public string ScreenText => isPlaying ? clip.name + (volume * (ignoreListenerVolume ? 1f : AudioListener.volume) > 0f ? "" : " (muted)") : null;
 
         // A one-shot plays over the current sound and changes none of the source's state.
         public void PlayOneShot(AudioClip clip) { }

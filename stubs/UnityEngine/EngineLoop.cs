@@ -79,6 +79,7 @@ namespace UnityEngine
                     {
                         Broadcast(1);
                         PhysicsStep(step);
+                        Collider.Step();
                         Scheduler.Resume(Coroutine.Wait.Fixed);
                     }
                     finally { Time.s_inFixedStep = false; }

@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] s_dataExtensions = { ".xml", ".txt", ".csv", ".json", ".bytes" };
+        static readonly string[] s_audioExtensions = { ".wav", ".mp3", ".ogg" };
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
         static Resources() { EngineLoop.OnReset += () => s_cache.Clear(); }
@@ -41,6 +42,10 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(TextAsset))
                 foreach (string ext in s_dataExtensions)
                     if (File.Exists(file + ext)) return new TextAsset(File.ReadAllBytes(file + ext)) { name = Path.GetFileName(path) };
+            // An untyped load finds an audio file as a clip; the file is only a marker (blank placeholder clip).
+            if (type == typeof(Object))
+                foreach (string ext in s_audioExtensions)
+                    if (File.Exists(file + ext)) return Placeholder(typeof(AudioClip), Path.GetFileName(path));
             if (type == typeof(Object) || type == typeof(GameObject) || type == typeof(TextAsset) || typeof(Component).IsAssignableFrom(type)) return null;
             return Placeholder(type, Path.GetFileName(path));
         }

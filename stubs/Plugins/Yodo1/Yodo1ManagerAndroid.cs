@@ -20,13 +20,6 @@ public static class Yodo1ManagerAndroid
         public string priceDisplay;
     }
 
-    /// <summary>
-    /// Test hook only (nothing in the game or the start sets it): when true, the next purchase answers
-    /// paid, then it goes back to false.
-    /// </summary>
-    public static bool NextPurchaseResult;
-
-    const string PurchasePaidJson = "{\"resultCode\":1,\"productId\":\"{0}\"}";
     const string PurchaseUnpaidJson = "{\"resultCode\":0,\"productId\":\"{0}\",\"error\":\"billing is not available\"}";
 
     /// <summary>The store is not reached: the answer holds no products.</summary>
@@ -44,10 +37,9 @@ public static class Yodo1ManagerAndroid
 
     public static void PurchaseConsumable(string productId, MonoBehaviour obj, Yodo1SDK.Callback callback)
     {
-        bool paid = NextPurchaseResult;
-        NextPurchaseResult = false;
-        Debug.Log("Yodo1ManagerAndroid: PurchaseConsumable " + productId + (paid ? " (paid by test hook)" : " (unpaid)"));
-        Yodo1SDK.Answer(obj, callback, (paid ? PurchasePaidJson : PurchaseUnpaidJson).Replace("{0}", productId));
+        // Billing is not rebuilt: every purchase answers unpaid.
+        Debug.Log("Yodo1ManagerAndroid: PurchaseConsumable " + productId + " (unpaid)");
+        Yodo1SDK.Answer(obj, callback, PurchaseUnpaidJson.Replace("{0}", productId));
     }
 
     public static bool IsPurchaseConsumableSucceeded(string jsonData, out string message)

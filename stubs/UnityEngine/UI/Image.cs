@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI.Image and RawImage: hold their sprite/texture; the screen print shows the sprite name.
+// Stands in for UnityEngine.UI.Image and RawImage: hold their sprite/texture; the screen print shows the sprite name (unless faded out).
 namespace UnityEngine.UI
 {
     public class Image : Graphic, IScreenText
@@ -11,7 +11,8 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
-        public string ScreenText { get { Sprite s = overrideSprite; return s != null ? s.name : null; } }
+        // A fully transparent image (faded out) shows nothing.
+        public string ScreenText { get { Sprite s = overrideSprite; return s != null && color.a > 0f ? s.name : null; } }
     }
 
     public class RawImage : Graphic
