@@ -122,7 +122,7 @@ public class GalleryMissionTests
     [Fact]
     public void J12_XmlScoreMissionCountsTheRunCompletesWithItsTipAndShowsOnPause()
     {
-        var run = PlayRun.Start(ToHub + "show\nclick UIMain(Clone)/PlayButton\nwait 5\n" +
+        var run = PlayRun.Start(ToHub + "show\nclick UIMain(Clone)/PlayButton\nwait 6.5\n" +
             "click UIInfo(Clone)/PauseButton\nwait 1\nshow\nclick MissionsUIPauseScreen(Clone)/CloseButton\nwait 1\nshow\nquit\n",
             TutorialDoneSave());
         string[] screens = run.Screen.Split("-- screen");
