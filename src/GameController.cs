@@ -1742,7 +1742,7 @@ public class GameController : SingletonBehaviour<GameController>
 	private void HideUITeachInRoom()
 	{
 		if (m_uiTeachInRoom) {
-			SingletonBehaviour<UIManager>.Instance().DestroyUI(m_uiTeachInRoom.gameObject);
+			SingletonBehaviour<UIManager>.Instance().DestroyUI(m_uiTeachInRoom.gameObject, true);
 		}
 		
 		LeaveBatterySaving();

@@ -14,9 +14,14 @@ public static class UIMissions
 
     private static GameObject s_presentScreen;
 
+    /// <summary>
+    /// A completed mission still waiting is shown first: its button pays it, and the end screen it
+    /// leads to stages the replacements and comes back here.
+    /// </summary>
     public static void ShowStartScreen()
     {
-        Show(UI_START_SCREEN);
+        MissionManager mm = MissionManager.Instance;
+        Show(mm != null && mm.PeekCompeleteMission() != null ? UI_COMPLETE_SCREEN : UI_START_SCREEN);
     }
 
     public static void ShowPauseScreen()

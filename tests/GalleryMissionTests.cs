@@ -137,4 +137,30 @@ public class GalleryMissionTests
         Assert.DoesNotContain("UIPauseScreen", screens[3]);
         Assert.Contains("UIInfo(Clone)/PauseButton", screens[3]);
     }
+
+    [Fact]
+    public void J12_BackInTheHubACompletedXmlMissionPaysItsKeysAndTheEndScreenStagesItsReplacement()
+    {
+        const string Ui = "UIManager/Missions";
+        var run = PlayRun.Start(ToHub + "click UIMain(Clone)/PlayButton\nwait 20\nshow\nclick UIGameOver(Clone)/PlayAgainButton\nwait 2\nshow\n" +
+            "click MissionsMissionCompleteScreen(Clone)/CloseButton\nwait 1\nshow\nclick MissionsMissionEndScreen(Clone)/CloseButton\nwait 1\nshow\nquit\n",
+            TutorialDoneSave());
+        string[] screens = run.Screen.Split("-- screen");
+        string tip = Line(screens[1], "MissionCompleteTopBar(Clone)/MissionBar/Text");
+        string name = tip.Substring(tip.IndexOf("Score"));
+        // Play again leads to the hub, where the waiting mission is shown before the start screen.
+        Assert.Contains("MissionCompleteScreen(Clone)/Text  [Text] " + name, screens[2]);
+        Assert.DoesNotContain(Ui + "MissionStartScreen", screens[2]);
+        Assert.Contains("Wallet/Keys  [Text] 0", screens[2]);
+        int keys = System.Text.Json.JsonDocument.Parse(run.Prefs).RootElement.GetProperty("ints").GetProperty("numKeys").GetInt32();
+        Assert.True(keys > 0);
+        Assert.Contains("Wallet/Keys  [Text] " + keys, screens[3]);
+        Assert.Contains("MissionEndScreen(Clone)/MissionItem1/Text  [Text] " + name, screens[3]);
+        Assert.Matches(@"NewMissionItem1/Text  \[Text\] Score \d+ points", screens[3]);
+        Assert.DoesNotContain(Ui + "MissionCompleteScreen", screens[3]);
+        // The replacement is current: the start screen lists it, not done.
+        Assert.DoesNotContain(Ui + "MissionEndScreen", screens[4]);
+        Assert.Contains("MissionStartScreen(Clone)/UIMissionCanvas/Mission1/PercentageText  [Text] 0%", screens[4]);
+        Assert.Contains("Wallet/Keys  [Text] " + keys, screens[4]);
+    }
 }

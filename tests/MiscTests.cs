@@ -63,7 +63,7 @@ public class MiscTests
     {
         string data = PlayRun.NewDataDir();
         PlayRun first = PlayRun.Start(PlayRun.ToHub + "show\nclick UIMain(Clone)/PlayButton\nwait 12\nshow\n" +
-            "click UITeachInRoom(Clone)\nwait 0.5\nshow\nquit\n", data);
+            "click UITeachInRoom(Clone)\nwait 0.5\nshow\nwait 4.5\nshow\nclick UITeachInRoom(Clone)\nwait 1.3\nshow\nquit\n", data);
 
         // The intro tap introduced the scientist; the hub shows only the play button, in a spotlight.
         string[] s = Screens(first);
@@ -77,6 +77,12 @@ public class MiscTests
         Assert.Matches(@"UITeachInRoom\(Clone\)/Message +\[Text\] \w", s[2]);
         Assert.DoesNotContain("XXXXXX", s[2]);
         Assert.DoesNotContain("UITeachInRoom", s[3]);
+        // Running on without a jump dies at the room's first laser again: the lesson comes back, and its tap
+        // sends the character running through the room once more.
+        Assert.Matches(@"UITeachInRoom\(Clone\)/Message +\[Text\] \w", s[4]);
+        Assert.Equal(2, Regex.Matches(first.Log, "CustomEvent Tutorial_LaserRoom_Fail").Count);
+        Assert.DoesNotContain("UITeachInRoom", s[5]);
+        Assert.Contains("Flappy(Clone)  [SkeletonAnimation] run", s[5]);
         Assert.Equal(1, Pref(first, "_TutorialEvent_INTRODUCE_SCIENTIST_Finished_"));
         Assert.Equal(1, Pref(first, "_TutorialEvent_TAP_TO_START_Finished_"));
         Assert.Equal(0, Pref(first, "_TutorialEvent_MAKE_A_MINION_Finished_"));

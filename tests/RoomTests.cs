@@ -99,11 +99,12 @@ public class RoomTests
     public void J19_SpeedStepBringsTheTransitionThenTheRewardRoom()
     {
         // Only the ghost room is unlocked, so every room is one; the fourth room is a speed step: a transition room
-        // comes first, the reward room after it, and its first visit is saved.
-        PlayRun run = PlayRun.Start(Play + "wait 21\nshow\nwait 10\nshow\nwait 2\nquit\n", Save(9));
+        // comes first, the reward room after it, and its first visit is saved; a tap in its zone jumps the first laser.
+        PlayRun run = PlayRun.Start(Play + "wait 21\nshow\nwait 11\ntap\nwait 0.2\nshow\nquit\n", Save(9));
         string[] shots = run.Screen.Split("-- screen");
         Assert.Contains("TransitionRoom(Clone)", shots[1]);
         Assert.Contains("RewardRoom(Clone)/", shots[2]);
+        Assert.Contains("Turbit(Clone)  [SkeletonAnimation] jump", shots[2]);
         Assert.Contains("\"PASS_REWARD_ROOM\": 1", run.Prefs);
         NoExceptions(run);
     }
