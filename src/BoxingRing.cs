@@ -4,7 +4,8 @@ using UnityEngine;
 /// Boxing ring: on entering the action zone the ropes close, and the player runs back and forth
 /// between them (room actions "ChangeDirectionL" at the right rope and "ChangeDirectionR" at the
 /// left rope turn it round) while a tap jumps. After the difficulty's "ClosedTime" seconds, or at
-/// RemoveMaxRange, the right rope opens and the player runs out.
+/// RemoveMaxRange, the right rope opens and the player runs out. The fist pair smashes from the zone
+/// entry until the rope opens or the zone is left.
 /// </summary>
 public class BoxingRing : RoomBase
 {
@@ -33,6 +34,10 @@ public class BoxingRing : RoomBase
         {
             m_maxRange.SetActive(false);
         }
+        foreach (Smasher smasher in GetComponentsInChildren<Smasher>())
+        {
+            smasher.OverActive();
+        }
         CharacterBase character = SingletonBehaviour<GameController>.Instance().GetCharacter();
         if (character)
         {
@@ -59,11 +64,22 @@ public class BoxingRing : RoomBase
     }
 
     /// <summary>
-    /// The tier's hazards stand in the ring under its hazard creater.
+    /// The tier's hazards stand in the ring under its hazard creater, which also places the fist pair;
+    /// the fists take the tier's speeds and periods.
     /// </summary>
     protected override void LoadHazards(Difficulty difficulty)
     {
         difficulty.HazardCreater.SetActive(true);
+        foreach (Transform hazard in difficulty.HazardCreater.GetComponent<HazardCreater>().Create())
+        {
+            m_hazardGameObjects.Add(hazard.gameObject);
+        }
+        foreach (Smasher smasher in GetComponentsInChildren<Smasher>())
+        {
+            smasher.SetLevel(GetDifficulty());
+            smasher.Init(difficulty.ValueFloat("SpeedMove"), difficulty.ValueFloat("SpeedSmash"), difficulty.ValueFloat("SpeedRetract"),
+                new MinMax(difficulty.ValueFloat("PeriodMoveMin"), difficulty.ValueFloat("PeriodMoveMax")), difficulty.ValueFloat("PeriodWarning"));
+        }
     }
 
     public override void OnEnterActionZone()
@@ -74,6 +90,19 @@ public class BoxingRing : RoomBase
         if (m_maxRange)
         {
             m_maxRange.SetActive(true);
+        }
+        foreach (Smasher smasher in GetComponentsInChildren<Smasher>())
+        {
+            smasher.BeginWorking();
+        }
+    }
+
+    public override void OnExitActionZone()
+    {
+        base.OnExitActionZone();
+        foreach (Smasher smasher in GetComponentsInChildren<Smasher>())
+        {
+            smasher.OverActive();
         }
     }
 

@@ -809,6 +809,13 @@ public class UIGameOver : MonoBehaviour
                 // prevents dividing by zero.
                 TxtScoreBonus.text = Mathf.CeilToInt((float)ci.GetBonusNumber() * (float)m_bonusScore / Global.BonusScore) + "%";
             }
+
+            // With the score bar hidden no score effect reaches ScoreToUnlockRoom, whose end check
+            // would call this, so the tally finishes here.
+            if (currentScoreStatus == ScoreStatus.Finish && !m_scoreGameObject.activeSelf)
+            {
+                FinishScoreAnimation();
+            }
         }
     }
 

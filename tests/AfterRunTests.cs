@@ -207,4 +207,21 @@ public class AfterRunTests
         Assert.DoesNotContain(Shop + "PopupGetCoin", run.Screen);
         Assert.Equal(1000, PrefInt(run, "numCoins"));
     }
+
+    [Fact]
+    public void J24_BeforeTheFirstMinionTheTallyEndsWithoutTheBarOnTheGachaAndItsSpinMakesTheMinion()
+    {
+        // Until the first minion is made the score bar is hidden, so the tally must end without it; then the
+        // character gacha is the only banner, and its spin records the step.
+        string minion = TutorialManager.kStrTutorialEvent + TutorialManager.eEventSequence.MAKE_A_MINION + TutorialManager.kStrFinished;
+        var run = PlayRun.Start(RunToBanners + "show\nclick " + Over + "Banners/GachaChar\nwait 1\nclick " + Gacha + "SpinButton\nwait 1\nshow\nquit\n",
+            Save(new Dictionary<string, int> { [minion] = 0 }));
+
+        string[] screens = Screens(run);
+        Assert.DoesNotContain(Over + "ScoreAnim/Bar", screens[1]);
+        Assert.Contains(Over + "Banners/GachaChar  [Text] WIN A CHARACTER", screens[1]);
+        Assert.DoesNotContain(Over + "Banners/FreeGift", screens[1]);
+        Assert.Contains(Gacha + "Result/Title  [Text] You Won a Character!", screens[2]);
+        Assert.Equal(1, PrefInt(run, minion));
+    }
 }

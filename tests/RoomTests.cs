@@ -16,7 +16,7 @@ public class RoomTests
     /// <summary>A save with the tutorial done and only these rooms unlocked; the first is the new unlock.</summary>
     static string Save(params int[] rooms)
     {
-        var ints = new Dictionary<string, int> { ["_TutorialTag__Init__Finished_"] = 1, ["IsRoomInitUnlocked"] = 1 };
+        var ints = new Dictionary<string, int> { ["_TutorialTag__Init__Finished_"] = 1, ["IsRoomInitUnlocked"] = 1, ["key_last_char_index"] = 101 };
         foreach (TutorialManager.eEventSequence e in Enum.GetValues(typeof(TutorialManager.eEventSequence)))
             ints[TutorialManager.kStrTutorialEvent + e + TutorialManager.kStrFinished] = 1;
         foreach (int room in rooms) ints["UnlockedRoom_" + room] = 1;
@@ -123,5 +123,19 @@ public class RoomTests
     {
         PlayRun run = Run(18, "wait 6.6\ntap\nwait 5\n");
         Assert.Contains("Death_Room_MineCart_EASY", run.Log);
+    }
+
+    [Fact]
+    public void J16_BoxingRingFistsWarnThenSmashAndTheFistKillerKills()
+    {
+        // From the action zone the fist pair moves, marks its spot while warning and smashing, then the left fist
+        // comes down on the running character (Turbit or Flappy) before the laser; its Killer tells the Smasher
+        // of the death, and the Smasher plays the meat death.
+        PlayRun run = Run(16, "wait 7.5\nshow\nwait 0.5\nshow\n");
+        string[] shots = run.Screen.Split("-- screen");
+        Assert.Contains("SmasherPair(Clone)/Left/Smash/Sight  [SpriteRenderer] smasher_sight", shots[1]);
+        Assert.Matches(@"(?m)^\w+\(Clone\)  \[SkeletonAnimation\] run$", shots[1]);
+        Assert.Matches(@"(?m)^\w+\(Clone\)  \[SkeletonAnimation\] death_meat$", shots[2]);
+        NoExceptions(run);
     }
 }
