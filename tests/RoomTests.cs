@@ -129,7 +129,7 @@ public class RoomTests
     public void J16_BoxingRingFistsWarnThenSmashAndTheFistKillerKills()
     {
         // From the action zone the fist pair moves, marks its spot while warning and smashing, then the left fist
-        // comes down on the running character (Turbit or Flappy) before the laser; its Killer tells the Smasher
+        // comes down on the running character (any start runner) before the laser; its Killer tells the Smasher
         // of the death, and the Smasher plays the meat death.
         PlayRun run = Run(16, "wait 7.5\nshow\nwait 0.5\nshow\n");
         string[] shots = run.Screen.Split("-- screen");
