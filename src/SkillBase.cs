@@ -7,6 +7,17 @@ public class SkillBase : MonoBehaviour {
 
     protected CharacterEmotion m_emotionIcon;
 
+    /// <summary>
+    /// The character's current skill level value for key (Xml/Characters); false when it has none.
+    /// </summary>
+    protected bool TryGetSkillLevelValue(string key, out float value)
+    {
+        value = 0f;
+        CharacterBase host = GetComponent<CharacterBase>();
+        CharacterManager.CharacterSkill.SkillLevel skillLv = host != null ? host.GetSkillLevelInfo() : null;
+        return skillLv != null && skillLv.m_skillAttributes != null && skillLv.m_skillAttributes.TryGetValue(key, out value);
+    }
+
     // 是否在当前页面下技能有效
     public virtual bool IsEffectiveNextRoom(RoomManager.RoomType roomType)
     {

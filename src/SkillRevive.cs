@@ -27,9 +27,8 @@ public class SkillRevive : SkillBase
     void Start()
     {
         m_host = GetComponent<CharacterBase>();
-        CharacterManager.CharacterSkill.SkillLevel skillLv = m_host != null ? m_host.GetSkillLevelInfo() : null;
         float ratio;
-        if (skillLv != null && skillLv.m_skillAttributes != null && skillLv.m_skillAttributes.TryGetValue("Ratio", out ratio))
+        if (TryGetSkillLevelValue("Ratio", out ratio))
         {
             m_ratio = ratio;
         }

@@ -13,10 +13,8 @@ public class SkillScoreMultiple : SkillBase
     {
         get
         {
-            CharacterBase host = GetComponent<CharacterBase>();
-            CharacterManager.CharacterSkill.SkillLevel skillLv = host != null ? host.GetSkillLevelInfo() : null;
             float multiple;
-            if (skillLv != null && skillLv.m_skillAttributes != null && skillLv.m_skillAttributes.TryGetValue("Multiple", out multiple))
+            if (TryGetSkillLevelValue("Multiple", out multiple))
             {
                 return (int)multiple;
             }

@@ -25,10 +25,8 @@ public class SkillShield : SkillBase
 
     void Start()
     {
-        CharacterBase host = GetComponent<CharacterBase>();
-        CharacterManager.CharacterSkill.SkillLevel skillLv = host != null ? host.GetSkillLevelInfo() : null;
         float count;
-        if (skillLv != null && skillLv.m_skillAttributes != null && skillLv.m_skillAttributes.TryGetValue("Count", out count))
+        if (TryGetSkillLevelValue("Count", out count))
         {
             m_rechargeRooms = (int)count;
         }

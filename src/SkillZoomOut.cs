@@ -23,10 +23,8 @@ public class SkillZoomOut : SkillBase
     void Start()
     {
         m_origScale = transform.localScale;
-        CharacterBase host = GetComponent<CharacterBase>();
-        CharacterManager.CharacterSkill.SkillLevel skillLv = host != null ? host.GetSkillLevelInfo() : null;
         float count;
-        if (skillLv != null && skillLv.m_skillAttributes != null && skillLv.m_skillAttributes.TryGetValue("Count", out count))
+        if (TryGetSkillLevelValue("Count", out count))
         {
             m_roomCount = Mathf.Max(1, (int)count);
         }
