@@ -8,7 +8,6 @@ using UnityEngine.UI;
 /// </summary>
 public class CharCooldownInfo : MonoBehaviour
 {
-    private const string SPOTLIGHT_PATH = "SceneObjects/SpotLightUIPopup";
 
     public Button m_Button;
     [SerializeField] private Text m_timeText;
@@ -50,19 +49,7 @@ public class CharCooldownInfo : MonoBehaviour
     /// </summary>
     public void ShowSpotLightAtPos()
     {
-        if (m_spotLight == null)
-        {
-            m_spotLight = (GameObject)Instantiate(Resources.Load(SPOTLIGHT_PATH));
-            m_spotLight.transform.SetParent(transform);
-            m_spotLight.transform.localScale = Vector3.one;
-            m_spotLight.SetActive(false);
-        }
-        if (!m_spotLight.activeSelf)
-        {
-            m_spotLight.SetActive(true);
-            m_spotLight.transform.localPosition = m_Button.transform.localPosition;
-            m_spotLight.GetComponent<SpotLightUIAnim>().ShowAnimByDelay(1.0f);
-        }
+        CharInfo.ShowSpotLight(ref m_spotLight, transform, m_Button.transform);
     }
 
     public void HideSpotLight()

@@ -228,18 +228,27 @@ public class CharInfo : MonoBehaviour
     /// </summary>
     public void ShowMissionBtnSpotLight()
     {
-        if (m_spotLight == null)
+        ShowSpotLight(ref m_spotLight, transform, m_switchButton.transform);
+    }
+
+    /// <summary>
+    /// Makes the spotlight under parent once, then shows it over target if it isn't showing yet.
+    /// The character info panel and its cooldown part both spotlight a button this way.
+    /// </summary>
+    public static void ShowSpotLight(ref GameObject spotLight, Transform parent, Transform target)
+    {
+        if (spotLight == null)
         {
-            m_spotLight = (GameObject)Instantiate(Resources.Load(SPOTLIGHT_PATH));
-            m_spotLight.transform.SetParent(transform);
-            m_spotLight.transform.localScale = Vector3.one;
-            m_spotLight.SetActive(false);
+            spotLight = (GameObject)Instantiate(Resources.Load(SPOTLIGHT_PATH));
+            spotLight.transform.SetParent(parent);
+            spotLight.transform.localScale = Vector3.one;
+            spotLight.SetActive(false);
         }
-        if (!m_spotLight.activeSelf)
+        if (!spotLight.activeSelf)
         {
-            m_spotLight.SetActive(true);
-            m_spotLight.transform.localPosition = m_switchButton.transform.localPosition;
-            m_spotLight.GetComponent<SpotLightUIAnim>().ShowAnimByDelay(1.0f);
+            spotLight.SetActive(true);
+            spotLight.transform.localPosition = target.localPosition;
+            spotLight.GetComponent<SpotLightUIAnim>().ShowAnimByDelay(1.0f);
         }
     }
 
