@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.WWW: a real HTTP GET on a background task; a coroutine yielding it waits until isDone.
+// Stands in for UnityEngine.WWW: a real HTTP GET on a background task (through the proxy HTTP_PROXY names, when set); a coroutine yielding it waits until isDone.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

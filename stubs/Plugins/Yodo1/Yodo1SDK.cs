@@ -1,5 +1,10 @@
-// Stands in for the Yodo1 publisher SDK's Yodo1SDK: no remote config, a rewarded video that is always watched to the end, analytics to the log.
+// Stands in for the Yodo1 publisher SDK's Yodo1SDK: remote config, video readiness and region come from the plain settings
+// file sdk-settings.txt in the data folder (KEY=VALUE lines; video_ready=no, china_region=yes, every other key is remote
+// config); with no file, config is empty, a video is ready and the region is not China. A video is always watched to the
+// end; analytics go to the log.
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public class Yodo1SDK : MonoBehaviour
@@ -14,15 +19,36 @@ public class Yodo1SDK : MonoBehaviour
         Debug.Log("Yodo1SDK: Init");
     }
 
-    /// <summary>Remote config is not served: every key is empty, so the game's own defaults apply.</summary>
+    static Dictionary<string, string> s_settings;
+
+    /// <summary>The settings file's KEY=VALUE lines (blank lines and # comments skipped), read once.</summary>
+    static string Setting(string key)
+    {
+        if (s_settings == null)
+        {
+            s_settings = new Dictionary<string, string>();
+            string path = Path.Combine(Application.persistentDataPath, "sdk-settings.txt");
+            if (File.Exists(path))
+                foreach (string line in File.ReadAllLines(path))
+                {
+                    int eq = line.IndexOf('=');
+                    if (eq > 0 && !line.TrimStart().StartsWith("#"))
+                        s_settings[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                }
+        }
+        string value;
+        return s_settings.TryGetValue(key, out value) ? value : string.Empty;
+    }
+
+    /// <summary>Remote config as the settings file serves it; a key it does not set is empty, so the game's own defaults apply.</summary>
     public static string OnlineValue(string key)
     {
-        return string.Empty;
+        return Setting(key);
     }
 
     public static bool IsChinaRegion()
     {
-        return false;
+        return Setting("china_region") == "yes";
     }
 
     public static string GetDeviceID()
@@ -32,7 +58,7 @@ public class Yodo1SDK : MonoBehaviour
 
     public static bool HasAdVideo()
     {
-        return true;
+        return Setting("video_ready") != "no";
     }
 
     public static void ShowAdVideo(MonoBehaviour obj, Callback callback)
