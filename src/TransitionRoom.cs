@@ -23,4 +23,10 @@ public class TransitionRoom : RoomBase
             character.StopJump();
         }
     }
+
+    public override int GetRoomID()
+    {
+        // Always 0, as the reward room: the tunnel has no room info or ID of its own.
+        return 0;
+    }
 }
