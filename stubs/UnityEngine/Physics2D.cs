@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Physics2D: gravity, the fixed-step simulation (bodies, contacts, trigger/collision messages) and Raycast.
+// The layer collision matrix (Unity's project physics settings) comes from the game's Resources/Physics2DSettings.json.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -17,7 +19,27 @@ namespace UnityEngine
 
         static Physics2D()
         {
-            EngineLoop.OnReset += () => { gravity = new Vector2(0f, -9.81f); s_contacts.Clear(); };
+            EngineLoop.OnReset += () => { gravity = new Vector2(0f, -9.81f); s_contacts.Clear(); s_ignoredLayers = null; };
+        }
+
+        // Per layer, the mask of layers it does not meet; read once from the settings file's named pairs.
+        static int[] s_ignoredLayers;
+
+        static bool IgnoresLayer(int a, int b)
+        {
+            if (s_ignoredLayers == null)
+            {
+                s_ignoredLayers = new int[32];
+                TextAsset settings = Resources.Load<TextAsset>("Physics2DSettings");
+                if (settings != null)
+                    foreach (JsonElement pair in JsonDocument.Parse(settings.text).RootElement.GetProperty("ignoredLayerCollisions").EnumerateArray())
+                    {
+                        int x = LayerMask.NameToLayer(pair[0].GetString()), y = LayerMask.NameToLayer(pair[1].GetString());
+                        s_ignoredLayers[x] |= 1 << y;
+                        s_ignoredLayers[y] |= 1 << x;
+                    }
+            }
+            return (s_ignoredLayers[a] & (1 << b)) != 0;
         }
 
         struct Shape
@@ -83,6 +105,7 @@ namespace UnityEngine
         static void Test(Shape a, Shape b, Dictionary<(Collider2D, Collider2D), bool> now, Dictionary<(Collider2D, Collider2D), Vector2> normals)
         {
             if (a.rb != null && (object)a.rb == b.rb) return;
+            if (IgnoresLayer(a.c.gameObject.layer, b.c.gameObject.layer)) return;
             // Movers may have been pushed by an earlier pair in this step.
             a.center = a.c.Center;
             if (b.rb != null) b.center = b.c.Center;
