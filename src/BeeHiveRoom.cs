@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Bee hive room. A tap flaps while the player has wings and jumps otherwise. When a bee kills the
-/// player, the hive's event sends every bee swarming onto the body, unless the prop (the hive)
-/// has been detached first, as a birth-kid revive does.
+/// Bee hive room, and the flying rooms (slime, ghost) whose TriggerToFly hands out wings. A tap
+/// flaps while the player has wings and jumps otherwise. When a bee kills the player, the hive's
+/// event sends every bee swarming onto the body, unless the prop (the hive) has been detached
+/// first, as a birth-kid revive does.
 /// </summary>
 public class BeeHiveRoom : RoomBase
 {
@@ -43,7 +44,8 @@ public class BeeHiveRoom : RoomBase
             return;
         }
         BeginClick();
-        if (character.GetState() == CharacterBase.eCharacterState.STATE_FLAPPING)
+        // The state stays flapping after TriggerToStopFly takes the wings until the landing.
+        if (TriggerToFly.CanFly && character.GetState() == CharacterBase.eCharacterState.STATE_FLAPPING)
         {
             character.Flap();
         }
