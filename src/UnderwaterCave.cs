@@ -40,6 +40,11 @@ public class UnderwaterCave : RoomBase
             {
                 if (character.GetState() == CharacterBase.eCharacterState.STATE_SWIMMING)
                 {
+                    // As in the piranha tank, the teacher answers when a dive starts.
+                    if (character.IsSwimDiving == false)
+                    {
+                        BeginHold();
+                    }
 								character.SwimDive();
                 }
             }
@@ -55,6 +60,10 @@ public class UnderwaterCave : RoomBase
             {
                 if (character.GetState() == CharacterBase.eCharacterState.STATE_SWIMMING)
                 {
+                    if (character.IsSwimDiving == true)
+                    {
+                        EndTeach();
+                    }
                     character.StopSwimDive();
                 }
             }

@@ -48,6 +48,35 @@ public class RoomTests
     }
 
     [Fact]
+    public void J16_SlimeAndGhostRoomsGiveWingsAndTapsFlapOverTheFloorElseItKills()
+    {
+        // Wings from the action zone on; without taps the runner comes down into the slime floor / a floor ghost.
+        string taps = string.Concat(System.Linq.Enumerable.Repeat("tap\nwait 0.45\n", 8));
+        foreach (var (room, name) in new[] { (4, "SlimeRoom"), (9, "GhostRoom") })
+        {
+            PlayRun stay = Run(room, "wait 12\n");
+            Assert.Contains("Death_Room_" + name + "_EASY", stay.Log);
+
+            PlayRun fly = Run(room, "wait 6.9\nshow\n" + taps + "wait 2\n");
+            Assert.Contains("Turbit(Clone)/Equip_wings  [SkeletonAnimation] fly", fly.Screen);
+            Assert.Contains("Pass_Room_" + name + "_EASY", fly.Log);
+            Assert.DoesNotContain("Death_Room", fly.Log);
+            Assert.DoesNotContain("FlyBehaviour is null", fly.Log);
+        }
+    }
+
+    [Fact]
+    public void J16_SpiderHitDropsTheRunnerThroughTheFloorAndEndsTheRun()
+    {
+        // Sprinting down the spike ball room into a spider: the runner falls through the bottom floor to the dead line.
+        PlayRun run = Run(20, "wait 7\nhold 3\nwait 3\nshow\n");
+        Assert.Contains("Death_Room_SpikeBallRoom_EASY", run.Log);
+        Assert.DoesNotContain("Pass_Room", run.Log);
+        Assert.Contains("UIGameOver(Clone)/PlayAgainButton", run.Screen);
+        NoExceptions(run);
+    }
+
+    [Fact]
     public void J17_TapFiresTheBarrelJumpsTheCartAndDropsOffTheZipline()
     {
         // Barrel: the running character is caught by the first barrel; a tap fires it out before its own timer.
@@ -74,7 +103,7 @@ public class RoomTests
     }
 
     [Fact]
-    public void J18_HoldDivesInTheCaveAndSprintsTheUmbrellaFall()
+    public void J18_HoldDivesInTheCaveAndTheTankAndSprintsTheUmbrellaFall()
     {
         // Underwater cave: floating on the surface passes over the eels on the bed; holding dives onto them.
         PlayRun swim = Run(15, "wait 8.5\nshow\nwait 3\n");
@@ -83,6 +112,17 @@ public class RoomTests
         PlayRun dive = Run(15, "wait 6.5\nhold 2\nshow\nwait 3\n");
         Assert.Contains("Turbit(Clone)  [SkeletonAnimation] death_shock", dive.Screen);
         Assert.Contains("Death_Room_UnderwaterCave_EASY", dive.Log);
+
+        // Fish tank (not yet passed): in the water the hold teacher shows; holding dives under the surface eel and the
+        // teacher goes with the release; staying at the surface meets the eel.
+        PlayRun tank = Run(2, "wait 6.8\nshow\nhold 1.7\nshow\nwait 3\n");
+        string[] shots = tank.Screen.Split("-- screen");
+        Assert.Contains("FishTank(Clone)/Teacher/Hold  [SpriteRenderer] teach_hold", shots[1]);
+        Assert.DoesNotContain("Teacher", shots[2]);
+        Assert.Contains("Pass_Room_FishTank_EASY", tank.Log);
+        PlayRun surface = Run(2, "wait 9\nshow\nwait 3\n");
+        Assert.Contains("Turbit(Clone)  [SkeletonAnimation] death_shock", surface.Screen);
+        Assert.Contains("Death_Room_FishTank_EASY", surface.Log);
 
         // Umbrella room: the fall opens the umbrella; pressing closes it to sprint down (into a cannon ball here),
         // a shorter press opens it again on release.
@@ -98,14 +138,18 @@ public class RoomTests
     [Fact]
     public void J19_SpeedStepBringsTheTransitionThenTheRewardRoom()
     {
-        // Only the ghost room is unlocked, so every room is one; the fourth room is a speed step: a transition room
-        // comes first, the reward room after it, and its first visit is saved; a tap in its zone jumps the first laser.
-        PlayRun run = PlayRun.Start(Play + "wait 21\nshow\nwait 11\ntap\nwait 0.2\nshow\nquit\n", Save(9));
+        // Only the underwater cave is unlocked (passed floating), so every room is one; the fourth room is a speed step:
+        // a transition room comes first, the reward room after it, and its first visit is saved and shows the tap
+        // teacher until a tap in its zone jumps the first laser. The step logs no error.
+        PlayRun run = PlayRun.Start(Play + "wait 21\nshow\nwait 11\nshow\ntap\nwait 0.2\nshow\nquit\n", Save(15));
         string[] shots = run.Screen.Split("-- screen");
         Assert.Contains("TransitionRoom(Clone)", shots[1]);
-        Assert.Contains("RewardRoom(Clone)/", shots[2]);
-        Assert.Contains("Turbit(Clone)  [SkeletonAnimation] jump", shots[2]);
+        Assert.Contains("RewardRoom(Clone)/Teacher/Tap  [SpriteRenderer] teach_tap", shots[2]);
+        Assert.Contains("RewardRoom(Clone)/", shots[3]);
+        Assert.DoesNotContain("Teacher", shots[3]);
+        Assert.Contains("Turbit(Clone)  [SkeletonAnimation] jump", shots[3]);
         Assert.Contains("\"PASS_REWARD_ROOM\": 1", run.Prefs);
+        Assert.DoesNotContain("Room ID is Miss!", run.Log);
         NoExceptions(run);
     }
 
