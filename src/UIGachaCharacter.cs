@@ -16,6 +16,7 @@ public class UIGachaCharacter : UIGacha
     private Text m_textItemName;
 
     private bool m_isFromGameover;
+    private bool m_isQuitting;
 
     /// <summary>
     /// Set by the game-over screen each time it opens the gacha. Before the first minion is made
@@ -35,14 +36,19 @@ public class UIGachaCharacter : UIGacha
         }
     }
 
+    void OnApplicationQuit()
+    {
+        m_isQuitting = true;
+    }
+
     /// <summary>
     /// Closing the gacha in the hub moves the scroll to the character just won. From game over the
-    /// result waits until the hub is loaded again.
+    /// result waits until the hub is loaded again; while the app quits nothing is staged.
     /// </summary>
     void OnDisable()
     {
         GameController gameController = SingletonBehaviour<GameController>.Instance();
-        if (!m_isFromGameover && gameController.GachaCharIndex > 0 && gameController.GetGameState() == GameController.eGameState.INIT)
+        if (!m_isQuitting && !m_isFromGameover && gameController.GachaCharIndex > 0 && gameController.GetGameState() == GameController.eGameState.INIT)
         {
             MainRoom mainRoom = SingletonBehaviour<RoomLoader>.Instance().GetMainRoom();
             if (mainRoom != null && mainRoom.m_charsScroll != null)

@@ -138,7 +138,7 @@ public class AfterRunTests
     [Fact]
     public void J27_ShareSavesTheScreenshotAndHandsItToTheShareIntent()
     {
-        var run = PlayRun.Start(RunToBanners + "click " + Over + "Banners/ShareButton\nwait 4\nshow\nquit\n",
+        var run = PlayRun.Start(Hub + "click UIMain(Clone)/PlayButton\nwait 3\nshow\nwait 17\nclick " + Over + "Banners/ShareButton\nwait 4\nshow\nquit\n",
             Save(new Dictionary<string, int> { ["numCoins"] = 0 }));
 
         string file = Path.Combine(run.DataDir, "RoDScreenShot.png");
@@ -148,6 +148,9 @@ public class AfterRunTests
         // Back after the share, and no replay button: ReplayKit answers unsupported.
         Assert.Contains(Over + "Banners/ShareButton", run.Screen);
         Assert.DoesNotContain(Over + "ReplayButton", run.Screen);
+        // The run's HUD holds no record button off iPhone.
+        Assert.Contains("UIInfo(Clone)/PauseButton", Screens(run)[1]);
+        Assert.DoesNotContain("UIInfo(Clone)/VideoButton", run.Screen);
     }
 
     [Fact]
@@ -177,6 +180,39 @@ public class AfterRunTests
         Assert.Matches(Regex.Escape(Gacha) + @"Result/Title  \[Text\] (You Won a Character!|Level Up!)", run.Screen);
         Assert.Equal(0, PrefInt(run, "numCoins"));
         Assert.Contains("SetPlayerLevel", run.Log);
+        // Quitting with the result open stages no character while the app shuts down.
+        Assert.DoesNotContain("Exception", run.Log);
+    }
+
+    [Fact]
+    public void J07_AnUpgradeOpensTheInfoScreenWithSkinsAndStories_ASkinButtonSelectsItsSkin()
+    {
+        // Every character is owned and at the top level but Morph (107), whose score bonus is full and whose last skin
+        // is locked: the spin unlocks and selects that skin, and Awesome opens his info screen.
+        var ints = new Dictionary<string, int> { ["IsCharacterInitUnlocked"] = 1, ["CharacterBonusLevel_107"] = 5 };
+        foreach (int id in new[] { 101, 102, 103, 104, 105, 106, 107, 108, 109, 110, 111, 112, 113, 114, 115, 127, 141 })
+        {
+            ints["CurrentOwnedCharacter_" + id] = 1;
+            ints["CharacterIndex_" + id + "_Level_"] = id == 107 ? 1 : 10;
+        }
+        const string Info = "UICharacterInfo(Clone)/UICharacterInfo/";
+        var run = PlayRun.Start(Hub + "click UIMain(Clone)/GachaButton\nwait 1\nclick " + Gacha + "SpinButton\nwait 1\n" +
+            "click " + Gacha + "Result/AwesomeButton\nwait 1\nshow\nclick " + Info + "SkinPanel/SkillButton1\nwait 1\nshow\nquit\n",
+            Save(ints, new Dictionary<string, string> { ["CharacterSkin_107"] = "1,1,1,1,0", ["CharacterStory_107"] = "1,0,1" }));
+
+        string[] s = Screens(run);
+        Assert.Contains(Info + "TopBar/TextTitle  [Text] Morph", s[1]);
+        Assert.Contains(Info + "LevelText  [Text] 2/10", s[1]);
+        Assert.Contains(Info + "SkinPanel/SkillButton5/SelectedText", s[1]);
+        Assert.DoesNotContain(Info + "SkinPanel/SkillButton1/SelectedText", s[1]);
+        // Unlocked stories show their text, the others "?".
+        Assert.Contains(Info + "StoryPanel/OriginText  [Text] Morph was made in the lab.", s[1]);
+        Assert.Contains(Info + "StoryPanel/FavQuoteText  [Text] ?", s[1]);
+        Assert.Contains(Info + "StoryPanel/GossipText  [Text] They say Morph dreams of the exit.", s[1]);
+        Assert.Contains(Info + "SkinPanel/SkillButton1/SelectedText", s[2]);
+        Assert.DoesNotContain(Info + "SkinPanel/SkillButton5/SelectedText", s[2]);
+        Assert.Equal("0", Pref(run, "strings", "CharacterSelectedSkin_107").GetString());
+        Assert.DoesNotContain("Exception", run.Log);
     }
 
     [Fact]
