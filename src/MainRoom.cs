@@ -281,15 +281,13 @@ public class MainRoom : Room {
 		m_charsScroll.IsLockScroll = true;
 		if(character)
 		{
-			// The skin refresh reads m_characterInfo before the null check below, so StartGame
-			// needs a character to have been selected first.
-			character.RefreshSkin(m_characterInfo.SelectedSkinIndex);
 			character.gameObject.SetActive(true);
 			// A run starts only for a selected character that is not resting, when a tail room is
 			// loaded and no run is already going. This also guards against starting twice from
-			// repeated taps.
+			// repeated taps. The skin refresh reads m_characterInfo, so it comes after this check.
 			if (m_characterInfo != null && !m_characterInfo.IsColdDown() && SingletonBehaviour<RoomLoader>.Instance().GetTailRoom() != null && !m_characterIsRuning)
 			{
+				character.RefreshSkin(m_characterInfo.SelectedSkinIndex);
 				GameController.LeaveBatterySaving();
 				m_floor.SetActive(true);
 				m_characterIsRuning = true;

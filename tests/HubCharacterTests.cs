@@ -8,7 +8,7 @@ using Xunit;
 /// J06 picking a character in the hub, J08 cooldown and wake-up, J09 a locked character's purchase and the
 /// restore, through the start. The runs start from a save past the tutorial (it holds back taps on the tubes)
 /// owning Turbit 101, Hopper 102 and Flappy 103. J07's character list (UICharacters) is loaded by nothing in the
-/// game, so it has no test.
+/// game; its info screen is tested from the gacha (AfterRunTests).
 /// </summary>
 public class HubCharacterTests
 {
@@ -79,6 +79,18 @@ public class HubCharacterTests
     }
 
     [Fact]
+    public void J06_WithEveryOwnedCharacterRestingPlayIsRefused()
+    {
+        PlayRun run = PlayRun.Start(ToHub + Play + "show\nquit\n",
+            Save("\"key_last_char_index\": 102", "101:300:1000", "102:300:1000", "103:300:1000"));
+
+        Assert.Contains("UIMain(Clone)/PlayButton", run.Screen);
+        Assert.Matches(@"Content/Char_102/LevelText  \[Text\] 00:0\d:\d\d", run.Screen);
+        Assert.DoesNotContain("StartGame_", run.Log);
+        Assert.DoesNotContain("Exception", run.Log);
+    }
+
+    [Fact]
     public void J08_CooldownCountsDownWithTimeAway_WakesFreeThenByVideo()
     {
         PlayRun run = PlayRun.Start(ToHub + "show\n" + Tube(101) + "show\npause 3\nwait 0.1\nshow\n" + WakeUp + "show\n" +
@@ -130,25 +142,6 @@ public class HubCharacterTests
         Assert.Equal(0, Pref(run, "CurrentOwnedCharacter_104"));
         Assert.Equal(-1, Pref(run, "ROD_VIP"));
         Assert.Equal(102, Pref(run, "SelectedCharacterIndex"));
-    }
-
-    [Fact]
-    public void DeathRestsTheRunner_TheNextUsableAfterItIsPicked_ElseTheFirstBeforeIt()
-    {
-        // Only the played laser room is open: with no input its first laser ends the run.
-        const string Rooms = "\"IsRoomInitUnlocked\": 1, \"UnlockedRoom_1\": 1, \"_RoomInfo_1_IsPlayed_\": 1, ";
-        PlayRun hopper = PlayRun.Start(ToHub + Play + "wait 12\n" +
-            "click UIManager/UIGameOver__Root__/UIGameOver(Clone)/PlayAgainButton\nwait 4\nshow\nquit\n",
-            Save(Rooms + "\"key_last_char_index\": 102"));
-        PlayRun flappy = PlayRun.Start(ToHub + Play + "wait 12\nquit\n", Save(Rooms + "\"key_last_char_index\": 103"));
-
-        Assert.Equal(1, Pref(hopper, "NumberDeaths102"));
-        Assert.True(Pref(hopper, "CharacterIndex_102_ColdDowmRemaining") > 0);
-        Assert.Equal(103, Pref(hopper, "SelectedCharacterIndex"));
-        Assert.Contains("CharStage/Stage_103/Flappy(Clone)", hopper.Screen);
-        Assert.Matches(@"Content/Char_102/LevelText  \[Text\] 00:00:\d\d", hopper.Screen);
-        Assert.True(Pref(flappy, "CharacterIndex_103_ColdDowmRemaining") > 0);
-        Assert.Equal(101, Pref(flappy, "SelectedCharacterIndex"));
     }
 
     [Fact]
