@@ -17,28 +17,41 @@ namespace UnityEngine.UI
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
 
-        // 0..1 across the part of the content that lies outside the view (the ScrollRect's own rect).
+        // As Unity: how far the view's lower edge lies past the content's, across the part of the content that lies outside
+        // the view (the ScrollRect's own rect); 0..1 while the content covers the view. Both rects are centred on their objects.
         public Vector2 normalizedPosition
         {
             get
             {
                 if (m_Content == null) return Vector2.zero;
-                Vector2 hidden = HiddenSize();
-                Vector2 p = m_Content.anchoredPosition;
-                return new Vector2(hidden.x > 0 ? Mathf.Clamp01(-p.x / hidden.x) : 0f, hidden.y > 0 ? Mathf.Clamp01(p.y / hidden.y) : 0f);
+                Vector2 hidden = HiddenSize(), p = m_Content.anchoredPosition;
+                Rect c = m_Content.rect, v = ViewRect();
+                return new Vector2(Normalized(v.x - p.x - c.x, hidden.x), Normalized(v.y - p.y - c.y, hidden.y));
             }
             set
             {
                 if (m_Content == null) return;
                 Vector2 hidden = HiddenSize();
-                m_Content.anchoredPosition = new Vector2(-value.x * Mathf.Max(0f, hidden.x), value.y * Mathf.Max(0f, hidden.y));
+                Rect c = m_Content.rect, v = ViewRect();
+                m_Content.anchoredPosition = new Vector2(v.x - c.x - value.x * Mathf.Max(0f, hidden.x), v.y - c.y - value.y * Mathf.Max(0f, hidden.y));
             }
+        }
+
+        // A content no larger than the view reads 0 or 1, by which side of it the view's edge lies.
+        static float Normalized(float past, float hidden)
+        {
+            return hidden > 0 ? past / hidden : past > 0 ? 1f : 0f;
+        }
+
+        Rect ViewRect()
+        {
+            RectTransform view = transform as RectTransform;
+            return view != null ? view.rect : new Rect();
         }
 
         Vector2 HiddenSize()
         {
-            RectTransform view = transform as RectTransform;
-            Rect c = m_Content.rect, v = view != null ? view.rect : new Rect();
+            Rect c = m_Content.rect, v = ViewRect();
             return new Vector2(c.width - v.width, c.height - v.height);
         }
 
