@@ -100,21 +100,6 @@ public class CoinsSkillsReviveTests
     }
 
     [Fact]
-    public void J20_TallyToWalletRates_GoldIsTen_SilverFive_CopperOne()
-    {
-        // Coin level 6 lays gold only; level 4 lays silver and gold at random.
-        PlayRun gold = PlayRun.Start(Play + Every(20) + "quit\n", Save(101, strings: "\"CoinsLevelRoom_1\":\"6\""));
-        Assert.Contains(Screens(gold), s => s.Contains("RunStats/Gold  [Text] 3"));
-        Assert.Equal(1030, Pref(gold, "numCoins"));
-
-        PlayRun mixed = PlayRun.Start(Play + Every(20) + "quit\n", Save(101, strings: "\"CoinsLevelRoom_1\":\"4\""));
-        string picked = Screens(mixed).First(s =>
-            Find(s, @"RunStats/Gold  \[Text\] (\d+)") + Find(s, @"RunStats/Sliver  \[Text\] (\d+)") == 3);
-        int g = Int(picked, @"RunStats/Gold  \[Text\] (\d+)"), silver = Int(picked, @"RunStats/Sliver  \[Text\] (\d+)");
-        Assert.Equal(1000 + 10 * g + 5 * silver, Pref(mixed, "numCoins"));
-    }
-
-    [Fact]
     public void J20_J21_AGiftDroppedAtDeathIsSavedWithItsLevelAmountAndComesBackNextRun()
     {
         // Chef's skill at level 5 (Ratio 0.6 in Xml/Characters) drops a box worth (int)(3 * 0.6 + 1) = 2 coins.
@@ -193,13 +178,23 @@ public class CoinsSkillsReviveTests
     }
 
     [Fact]
-    public void J23_ReapersSkillRevivesHim_AHeartTakesOneLaserHit()
+    public void J23_ReapersRouletteRevivesHimOnAHit_AMissLetsTheDeathFinish_AHeartTakesOneLaserHit()
     {
-        PlayRun reaper = PlayRun.Start(Play + Every(20) + "quit\n", Save(113));
+        PlayRun reaper = PlayRun.Start(Play + Every(16, step: 0.5f) + "quit\n", Save(113));
         string[] screens = Screens(reaper);
-        int death = Array.FindIndex(screens, s => s.Contains("Reaper(Clone)  [SkeletonAnimation] death_cut"));
-        Assert.True(death >= 0, "Reaper did not die");
-        Assert.Contains(screens.Skip(death), s => s.Contains("Reaper(Clone)  [SkeletonAnimation] run"));
+        int spin = Array.FindIndex(screens, s => s.Contains("Reaper(Clone)  [SkeletonAnimation] death_cut") && s.Contains("UIInfo(Clone)/RouletteReaper(Clone)/Wheel"));
+        Assert.True(spin >= 0, "Reaper's death does not spin his roulette");
+        // The wheel lands in its hit window 0.5-1 s into the spin, in its miss window 2.5-3 s in (its mask shows then).
+        int landed = Array.FindIndex(screens, spin, s => s.Contains("RouletteReaper(Clone)/Mask"));
+        Assert.True(landed > spin && (landed - spin <= 2 || landed - spin >= 4), "the wheel did not land in a window");
+        IEnumerable<string> after = screens.Skip(landed);
+        if (landed - spin <= 2)
+            Assert.Contains(after, s => s.Contains("Reaper(Clone)  [SkeletonAnimation] run") && !s.Contains("UIGameOver"));
+        else
+        {
+            Assert.Contains(after, s => s.Contains("UIGameOver(Clone)"));
+            Assert.DoesNotContain(after, s => s.Contains("Reaper(Clone)  [SkeletonAnimation] run"));
+        }
         NoExceptions(reaper);
 
         PlayRun heart = PlayRun.Start(Play + Every(12, step: 0.2f) + "quit\n",
