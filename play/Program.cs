@@ -6,8 +6,9 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// The start: does what the game's first scene holds (a camera tagged MainCamera with an AudioSource,
-/// an EventSystem, a GameObject carrying Main) and runs the stand-in engine's frame loop, one typed
-/// line at a time: wait SECONDS | tap | hold SECONDS | key NAME | click PATH | drag PATH DX | pause SECONDS | show | quit.
+/// an EventSystem, the InputMonitor with its click sound, a GameObject carrying Main) and runs the
+/// stand-in engine's frame loop, one typed line at a time: wait SECONDS | tap | hold SECONDS | key NAME |
+/// click PATH | drag PATH DX | pause SECONDS | show | quit.
 /// </summary>
 public static class Program
 {
@@ -45,6 +46,9 @@ public static class Program
         var eventSystem = new GameObject("EventSystem");
         eventSystem.AddComponent<EventSystem>();
         eventSystem.AddComponent<StandaloneInputModule>();
+
+        // The scene's click sound: a press on a button plays it.
+        new GameObject("InputMonitor").AddComponent<InputMonitor>().m_soundButtonClicked = Resources.Load<AudioClip>("Audios/BUTTON_CLICK");
 
         new GameObject("Main").AddComponent<global::Main>();
         EngineLoop.Frame(EngineLoop.FrameTime);

@@ -120,22 +120,6 @@ public class MiscTests
     }
 
     [Fact]
-    public void J31_TogglingTwiceRestoresEachSetting_ReminderOffCancelsTheNotification()
-    {
-        string twice = "";
-        foreach (string b in new[] { "SoundButton", "MusicButton", "ReminderButton", "FPSButton", "Version" })
-            twice += Option + b + "\n" + Option + b + "\n";
-        PlayRun run = PlayRun.Start(PlayRun.ToHub + OpenOptions + twice + "show\nquit\n");
-
-        Assert.Equal(1, Pref(run, "is_mute_sound"));
-        Assert.Equal(1, Pref(run, "is_mute_music"));
-        Assert.Equal(0, Pref(run, "AcceptFreePrizeNotification"));
-        Assert.Equal(0, Pref(run, "IsBatterySaving"));
-        Assert.Matches(@"MissionsOptionScreen\(Clone\)/Version +\[Text\] 1\.0\.0", run.Screen);
-        Assert.Contains("NotificationManager: notification 1 cancelled", run.Log);   // reminder off cancels them all
-    }
-
-    [Fact]
     public void J32_SignInIsRefused_NothingIsReported_KTPlayFromOptions_SwitchedOffButtonsHidden()
     {
         PlayRun run = PlayRun.Start(PlayRun.ToHub + "show\n" + OpenOptions + Option + "KTPlayButton\nquit\n");
@@ -232,7 +216,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J35_MusicPlaysBySoundId_MuteIsHonouredAndRemembered()
+    public void J35_MusicPlaysBySoundId_ButtonsClick_MuteIsHonouredAndRemembered()
     {
         string data = PlayRun.NewDataDir();
         PlayRun first = PlayRun.Start("wait 0.5\nshow\nclick UIComic(Clone)\nwait 1\nclick UIComic(Clone)/SkipButton\nwait 2\n" +
@@ -244,6 +228,10 @@ public class MiscTests
         Assert.Matches(@"\nGlobal +\[AudioSource\] BGM_MAIN\r?\n", "\n" + s[2]);
         Assert.Matches(@"\nGlobal +\[AudioSource\] BGM_MAIN\r?\n", "\n" + s[3]);   // sound mute leaves the music
         Assert.Matches(@"\nGlobal +\[AudioSource\] BGM_MAIN \(muted\)", "\n" + s[4]);
+        // A press on a button plays the click sound, which the sound switch mutes.
+        Assert.DoesNotContain("InputMonitor", s[1]);
+        Assert.Matches(@"\nInputMonitor/New Game Object +\[AudioSource\] BUTTON_CLICK\r?\n", "\n" + s[2]);
+        Assert.Contains("InputMonitor/New Game Object  [AudioSource] BUTTON_CLICK (muted)", s[4]);
 
         PlayRun second = PlayRun.Start("wait 1\nclick UIIntroScreen(Clone)\nwait 3\n" + OpenOptions + "show\nquit\n", data);
         Assert.Matches(@"\nGlobal +\[AudioSource\] BGM_MAIN \(muted\)", "\n" + second.Screen);

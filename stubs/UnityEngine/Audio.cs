@@ -82,11 +82,22 @@ namespace UnityEngine
             m_paused = false;
         }
 
-        // The screen print names the clip while it plays, and says so when it is not heard (its volume or the listener's is 0).
-        public string ScreenText => isPlaying ? clip.name + (volume * (ignoreListenerVolume ? 1f : AudioListener.volume) > 0f ? "" : " (muted)") : null;
+        [NonSerialized] AudioClip m_oneShot;
+        [NonSerialized] float m_oneShotAt;
+
+        // The screen print names the clip while it plays (else a one-shot while it lasts), and says so when it is not heard
+        // (its volume or the listener's is 0).
+        public string ScreenText
+        {
+            get
+            {
+                AudioClip c = isPlaying ? clip : m_oneShot != null && Time.unscaledTime - m_oneShotAt < m_oneShot.length ? m_oneShot : null;
+                return c != null ? c.name + (volume * (ignoreListenerVolume ? 1f : AudioListener.volume) > 0f ? "" : " (muted)") : null;
+            }
+        }
 
         // A one-shot plays over the current sound and changes none of the source's state.
-        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip) { m_oneShot = clip; m_oneShotAt = Time.unscaledTime; }
     }
 }
 

@@ -12,24 +12,20 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
         const float MaximumDeltaTime = 1f / 3f;
 
-        static readonly List<Exception> s_exceptions = new List<Exception>();
         static readonly List<Object> s_destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<Object, float>> s_timedDestroys = new List<KeyValuePair<Object, float>>();
         static bool s_inFrame, s_quitRequested, s_physicsBound;
         static Action<float> s_physicsStep;
 
-        // Exceptions thrown by game messages: logged and counted; the frame goes on.
-        public static int ExceptionCount { get { return s_exceptions.Count; } }
-        public static IReadOnlyList<Exception> Exceptions { get { return s_exceptions; } }
         public static bool HasQuit { get; private set; }
 
         // Other parts of the stand-in clear their own state here.
         internal static event Action OnReset;
 
+        // Exceptions thrown by game messages: logged; the frame goes on.
         internal static void Caught(Exception e)
         {
             if (e == null) return;
-            s_exceptions.Add(e);
             Debug.LogException(e);
         }
 
@@ -92,7 +88,7 @@ namespace UnityEngine
                 Scheduler.Resume(Coroutine.Wait.EndOfFrame);
                 ProcessDestroys();
             }
-            finally { s_inFrame = false; }
+            finally { s_inFrame = false; EndReleaseOverUI(); }
             if (s_quitRequested) Quit();
         }
 
@@ -207,7 +203,7 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.Forget();
             OnReset?.Invoke();
-            s_exceptions.Clear();
+            s_releaseOverUI = false;
             s_quitRequested = false;
             HasQuit = false;
         }

@@ -10,7 +10,11 @@ namespace UnityEngine
         // The Resources folder; null means AppContext.BaseDirectory/Resources.
         public static string ResourcesRoot;
 
-        // A tap on a UI object: pointer down, up and click, each sent to the nearest handler up the parents.
+        // Set by Click: the pointer stays over the UI until the end of the next frame, where the touch is released.
+        static bool s_releaseOverUI;
+
+        // A tap on a UI object: pointer down, a frame with the touch down over the UI (what the game's input scripts see),
+        // then pointer up and click, each sent to the nearest handler up the parents; the next frame releases the touch.
         public static void Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy) throw new InvalidOperationException("Click: object missing or inactive");
@@ -21,12 +25,22 @@ namespace UnityEngine
             {
                 GameObject down = Execute<IPointerDownHandler>(go, h => h.OnPointerDown(data), true);
                 if (down == null && es != null) es.SetSelectedGameObject(null);
+                Input.SetTouch(true, data.position);
+                Frame(FrameTime);
+                Input.SetTouch(false, data.position);
                 GameObject press = down ?? Handler<IPointerClickHandler>(go);
                 data.pointerPress = press;
                 if (press != null) Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data), false);
                 if (press != null && press == Handler<IPointerClickHandler>(go)) Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data), false);
             }
-            finally { EventSystem.s_pointerOverUI = false; }
+            finally { s_releaseOverUI = true; }
+        }
+
+        static void EndReleaseOverUI()
+        {
+            if (!s_releaseOverUI) return;
+            s_releaseOverUI = false;
+            EventSystem.s_pointerOverUI = false;
         }
 
         // A drag across a UI object: begin drag, one drag by delta, end drag, sent to the nearest drag handler up the parents.
