@@ -63,7 +63,5 @@ namespace UnityEngine
                     Messages.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
     }
 }

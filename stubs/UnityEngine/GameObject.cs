@@ -155,11 +155,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in s_scene) if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return s_scene.FindAll(go => !go.m_destroyed && go.m_tag == tag && go.activeInHierarchy).ToArray();

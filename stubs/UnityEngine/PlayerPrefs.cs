@@ -55,6 +55,5 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { string v; return Data.strings.TryGetValue(key, out v) ? v : defaultValue; }
         public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Remove(key); }
-        public static void DeleteAll() { Data.ints.Clear(); Data.floats.Clear(); Data.strings.Clear(); }
     }
 }

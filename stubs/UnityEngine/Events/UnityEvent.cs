@@ -58,7 +58,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { Listeners.Add(call); }
         public void RemoveListener(UnityAction call) { Listeners.Remove(call); }
-        public void RemoveAllListeners() { Listeners.Clear(); }
 
         // A clone gets the wired calls but not the runtime listeners, as in Unity.
         List<UnityAction> Listeners { get { return m_listeners ?? (m_listeners = new List<UnityAction>()); } }

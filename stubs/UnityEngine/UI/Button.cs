@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         // Unity's editor points a new Selectable at the Image on its own object; a prefab that names none gets that.
         public Image image

@@ -1,15 +1,13 @@
-// Stands in for UnityEngine.UI.Graphic: the base of UI pieces that draw (colour, material, raycast target).
+// Stands in for UnityEngine.UI.Graphic: the base of UI pieces that draw (colour, material).
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         [SerializeField] Material m_Material;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
         public virtual Material material
