@@ -20,7 +20,7 @@ public class AfterRunTests
     const string RunToBanners = Hub + "click UIMain(Clone)/PlayButton\nwait 20\n";
 
     /// <summary>A data folder whose save has every tutorial step done, plus the given values.</summary>
-    static string Save(Dictionary<string, int> ints, Dictionary<string, string> strings = null, Dictionary<string, float> floats = null)
+    internal static string Save(Dictionary<string, int> ints, Dictionary<string, string> strings = null, Dictionary<string, float> floats = null)
     {
         var all = new Dictionary<string, int> { ["_TutorialTag__Init__Finished_"] = 1 };
         foreach (TutorialManager.eEventSequence e in Enum.GetValues(typeof(TutorialManager.eEventSequence)))

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -23,19 +22,10 @@ public class ServiceTests
     /// the given ints, and the SDK settings file holding <paramref name="settings"/>.</summary>
     internal static string Save(int character, string settings, Dictionary<string, int> ints)
     {
-        var all = new Dictionary<string, int>
-        {
-            ["_TutorialTag__Init__Finished_"] = 1, ["IsCharacterInitUnlocked"] = 1, ["IsRoomInitUnlocked"] = 1, ["UnlockedRoom_1"] = 1,
-            ["CurrentOwnedCharacter_" + character] = 1, ["SelectedCharacterIndex"] = character, ["key_last_char_index"] = character,
-        };
-        foreach (TutorialManager.eEventSequence e in Enum.GetValues(typeof(TutorialManager.eEventSequence)))
-            all[TutorialManager.kStrTutorialEvent + e + TutorialManager.kStrFinished] = 1;
-        foreach (var kv in ints) all[kv.Key] = kv.Value;
-        string dir = PlayRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), JsonSerializer.Serialize(new
-        {
-            ints = all, floats = new Dictionary<string, float>(), strings = new Dictionary<string, string>(),
-        }));
+        ints["IsCharacterInitUnlocked"] = ints["IsRoomInitUnlocked"] = ints["UnlockedRoom_1"] = 1;
+        ints["CurrentOwnedCharacter_" + character] = 1;
+        ints["SelectedCharacterIndex"] = ints["key_last_char_index"] = character;
+        string dir = AfterRunTests.Save(ints);
         File.WriteAllText(Path.Combine(dir, "sdk-settings.txt"), settings);
         return dir;
     }
