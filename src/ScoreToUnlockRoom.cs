@@ -477,9 +477,13 @@ public class ScoreToUnlockRoom : MonoBehaviour
         }
         else
         {
-            //Save gachaed room name for tutorial checking situation
+            //Save gachaed room name for tutorial checking situation; the first room won finishes
+            // the tutorial's new-room step.
             if (gachaedRoom != null)
-                TutorialChecker.SetFirstGachaedRoom(gachaedRoom.m_prefabName);               
+            {
+                TutorialChecker.SetFirstGachaedRoom(gachaedRoom.m_prefabName);
+                TutorialManager.SetTutorial(TutorialManager.eEventSequence.UNLOCK_NEW_ROOM, true);
+            }
 
             // mainR is used here without the null check made above.
             mainR.isGoingToRoomGallery = true;

@@ -1253,6 +1253,12 @@ public class TutorialChecker : MonoBehaviour {
             }
 
         }
+        else
+        {
+            // During the wake-up lesson the selected character is centred, as OnLockonTorbbit does.
+            charID = Singleton<CharacterManager>.Instance().GetSelectedCharacter();
+            CharScroll.SetToTube(charID);
+        }
     }
 
     /****** CharScroll watcher function END ******/

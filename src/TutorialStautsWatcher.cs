@@ -2,13 +2,15 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Sits on a watched object and calls onEnable each time that object is enabled again after the
-/// watcher was added.
+/// Sits on a watched object and calls onEnable once on its first frame (after the caller has set
+/// the callback) and again each time that object is enabled after that.
 /// </summary>
 public class TutorialStautsWatcher : MonoBehaviour
 {
     public string id;
     public Action<TutorialStautsWatcher> onEnable;
+
+    private bool m_isStarted;
 
     public static TutorialStautsWatcher AddWatcher(GameObject target, string id)
     {
@@ -17,9 +19,15 @@ public class TutorialStautsWatcher : MonoBehaviour
         return watcher;
     }
 
+    void Start()
+    {
+        m_isStarted = true;
+        OnEnable();
+    }
+
     void OnEnable()
     {
-        if (onEnable != null)
+        if (m_isStarted && onEnable != null)
             onEnable(this);
     }
 }

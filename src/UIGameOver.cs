@@ -1449,6 +1449,11 @@ public class UIGameOver : MonoBehaviour
     {
         if (BannerFreeGift != null && BannerFreeGift.gameObject.activeInHierarchy)
         {
+            // The tutorial's gift (the only banner after the wake-up lesson) is taken.
+            if (!TutorialManager.IsGetFreeGift && TutorialManager.IsTeachWakeUpCharacter)
+            {
+                TutorialManager.SetTutorial(TutorialManager.eEventSequence.GETTING_FREE_GIFT, true);
+            }
             BannerFreeGift.gameObject.SetActive(false);
             BannerFreePrizeAD.gameObject.SetActive(false);
             BannerFreePrizeCD.gameObject.SetActive(true);
@@ -1459,7 +1464,7 @@ public class UIGameOver : MonoBehaviour
             Button btn = BannerGachaChar.GetComponent<Button>();//免費獎勵獲得的時候啟用抽角色按鈕
             if (btn != null)
             {
-                btn.enabled = true;
+                btn.interactable = true;
             }
         }
         ScriptScore.AnimatorBanners.Play(0);

@@ -104,10 +104,12 @@ public class UIMain : MonoBehaviour
     {
         MainRoom mainRoom = MainRoom;
         // A locked character on the stage opens the purchase popup instead; otherwise the staged
-        // character is spawned in the lab (if it is not the one there) and runs.
+        // character is spawned in the lab (if it is not the one there) and runs. With nothing
+        // staged, the character already in the lab runs.
         if (mainRoom != null && mainRoom.charStage.CheckCharIsUnlock())
         {
-            mainRoom.charStage.CreateCharInGame();
+            if (mainRoom.charStage.CurrentCharacterInfo != null)
+                mainRoom.charStage.CreateCharInGame();
             mainRoom.StartGame();
         }
     }
