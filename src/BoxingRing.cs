@@ -117,6 +117,29 @@ public class BoxingRing : RoomBase
         {
             RemoveMaxRange();
         }
+        AimFists();
+    }
+
+    /// <summary>
+    /// A fist is aimed while it slides (before its warning): it hovers over the player's spot, within
+    /// its range, and comes down to its pair's bottom there.
+    /// </summary>
+    private void AimFists()
+    {
+        CharacterBase character = SingletonBehaviour<GameController>.Instance().GetCharacter();
+        if (character == null)
+        {
+            return;
+        }
+        foreach (Smasher smasher in GetComponentsInChildren<Smasher>())
+        {
+            Moving2D moving = smasher.GetComponentInChildren<Moving2D>();
+            if (moving != null && moving.IsMoving)
+            {
+                Vector3 local = smasher.transform.InverseTransformPoint(character.transform.position);
+                smasher.SetSmashLocalPosition(new Vector2(local.x, moving.transform.localPosition.y), smasher.transform.parent.Find("Bottom"));
+            }
+        }
     }
 
     /// <summary>

@@ -128,7 +128,7 @@ public class RoomTests
     [Fact]
     public void J16_BoxingRingFistsWarnThenSmashAndTheFistKillerKills()
     {
-        // From the action zone the fist pair moves, marks its spot while warning and smashing, then the left fist
+        // From the action zone the fist pair moves, marks its spot while warning and smashing, then the fist over the laser
         // comes down on the running character (any start runner) before the laser; its Killer tells the Smasher
         // of the death, and the Smasher plays the meat death.
         PlayRun run = Run(16, "wait 7.5\nshow\nwait 0.5\nshow\n");
@@ -137,5 +137,9 @@ public class RoomTests
         Assert.Matches(@"(?m)^\w+\(Clone\)  \[SkeletonAnimation\] run$", shots[1]);
         Assert.Matches(@"(?m)^\w+\(Clone\)  \[SkeletonAnimation\] death_meat$", shots[2]);
         NoExceptions(run);
+
+        // The fists are aimed at the runner while they slide; jumps timed against them pass the ring.
+        PlayRun pass = Run(16, "wait 7.5\nhold 0.3\nwait 1.1\nhold 0.3\nwait 4\n");
+        Assert.Contains("Pass_Room_BoxingRing_EASY", pass.Log);
     }
 }
