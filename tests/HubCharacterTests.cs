@@ -169,7 +169,7 @@ public class HubCharacterTests
     {
         PlayRun run = PlayRun.Start(PlayRun.ToHub + Tube(101) + "show\nquit\n");
 
-        Assert.Contains("CharStage/Stage_103/Flappy(Clone)", run.Screen);
+        Assert.Contains("CharStage/Stage_107/Morph(Clone)", run.Screen);
         Assert.DoesNotContain("CharStage/Stage_101", run.Screen);
     }
 }

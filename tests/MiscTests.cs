@@ -82,18 +82,69 @@ public class MiscTests
         Assert.Matches(@"UITeachInRoom\(Clone\)/Message +\[Text\] \w", s[4]);
         Assert.Equal(2, Regex.Matches(first.Log, "CustomEvent Tutorial_LaserRoom_Fail").Count);
         Assert.DoesNotContain("UITeachInRoom", s[5]);
-        Assert.Contains("Flappy(Clone)  [SkeletonAnimation] run", s[5]);
+        Assert.Matches(@"(?m)^\w+\(Clone\)  \[SkeletonAnimation\] (run|jumpdown)$", s[5]); // the tutorial's Morph turns into another minion in the room
         Assert.Equal(1, Pref(first, "_TutorialEvent_INTRODUCE_SCIENTIST_Finished_"));
         Assert.Equal(1, Pref(first, "_TutorialEvent_TAP_TO_START_Finished_"));
         Assert.Equal(0, Pref(first, "_TutorialEvent_MAKE_A_MINION_Finished_"));
 
-        // Next start: comic and scientist are done; play is no longer in the spotlight (TAP_TO_START is done).
-        PlayRun second = PlayRun.Start("wait 1\nclick UIIntroScreen(Clone)\nwait 3\nshow\nquit\n", data);
+        // Next start: comic and scientist are done; play is no longer in the spotlight (TAP_TO_START is done). The
+        // tutorial's character is staged again and PLAY runs it.
+        const string Intro = "wait 1\nclick UIIntroScreen(Clone)\nwait 3\n", Play = "click UIMain(Clone)/PlayButton\n";
+        PlayRun second = PlayRun.Start(Intro + "show\n" + Play + "wait 2\nquit\n", data);
         Assert.DoesNotContain("UIComic", second.Screen);
-        Assert.Contains("UIMain(Clone)/PlayButton", second.Screen);
+        Assert.Contains("CharStage/Stage_107/Morph(Clone)", second.Screen);
         Assert.DoesNotContain("SpotLightUIPopup(Clone)/Overlay", second.Screen);
         Assert.DoesNotContain("UIMain(Clone)/GalleryButton", second.Screen);
         Assert.DoesNotContain("CustomEvent Tutorial_BtnPlay", second.Log);
+        Assert.Contains("CustomEvent StartGame_107_Morph", second.Log);
+        Assert.DoesNotContain("Exception", second.Log);
+
+        // Saved as a first run through the first three rooms leaves it, the room bar one point short. Dying in a
+        // passed room ends the run; the game over's gacha makes the minion, and the hub stages it.
+        string prefs = System.IO.Path.Combine(data, "playerprefs.json");
+        var save = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(prefs));
+        foreach (string key in new[] { "_RoomInfo_1_IsPlayed_", "_RoomInfo_3_IsPlayed_", "_RoomInfo_16_IsPlayed_", "_TutorialEvent_INIT_ROOMS_PAUSED_Finished_" })
+            save["ints"][key] = 1;
+        save["floats"]["HistoryScore"] = 399;
+        System.IO.File.WriteAllText(prefs, save.ToJsonString());
+        const string Popup = "click UIScientistBottomMessageBlackBG(Clone)\nwait 1\n", Wake = "click MainRoom(Clone)/UI/CharInfo/Cooldown/WakeupButton\nwait 1\n";
+        PlayRun third = PlayRun.Start(Intro + Play + "wait 20\nclick UIGameOver(Clone)/Banners/GachaChar\nwait 1\n" +
+            "click UIGachaCharacter(Clone)/SpinButton\nwait 3\nclick UIGachaCharacter(Clone)/Result/BackButton\nwait 1\n" +
+            "click UIGameOver(Clone)/PlayAgainButton\nwait 4\nshow\n" +
+            // The run after the minion starts in the boxing ring; its score wins the first new room.
+            Play + "wait 20\nclick UIGameOver(Clone)/ScoreAnim/RoomGacha/Popup/PlayButton\nwait 3\nshow\n" +
+            Popup + "click UIMain(Clone)/SelectRoomButton\nwait 3\nshow\n" + Popup +
+            Wake + Play + "wait 7.8\ntap\nwait 25\nshow\nquit\n", data);
+        s = Screens(third);
+        Assert.Contains("CharStage/Stage_127/Tamer(Clone)", s[1]);
+        Assert.Contains("Yodo1SDK analytics: StartLevel Boxing Ring", third.Log);
+        Assert.Contains("UIScientistBottomMessageBlackBG(Clone)/Message  [Text] Win new rooms", s[2]);
+        Assert.Contains("UIScientistBottomMessageBlackBG(Clone)/Message  [Text] Minions rest", s[3]);
+        foreach (string step in new[] { "MAKE_A_MINION", "UNLOCK_NEW_ROOM", "TEACH_ROOM_GALLERY", "SELECT_NEW_ROOM", "TEACH_WAKEUP_CHARACTER", "WAKEUP_CHARACTER" })
+            Assert.Equal(1, Pref(third, "_TutorialEvent_" + step + "_Finished_"));
+        // Woken, the minion runs: the new room (the mine cart) comes first and is jumped as in its room test. The game
+        // over offers only the gift.
+        Assert.Contains("CustomEvent Pass_Room_MineCart_EASY", third.Log);
+        Assert.Contains("UIGameOver(Clone)/Banners/FreeGift", s[4]);
+        Assert.DoesNotContain("UIGameOver(Clone)/Banners/GachaChar", s[4]);
+        Assert.DoesNotContain("UIGameOver(Clone)/PlayAgainButton", s[4]);
+        Assert.Equal(0, Pref(third, "_TutorialEvent_GETTING_FREE_GIFT_Finished_"));
+
+        // A start before the gift stages a character (woken if resting), and PLAY runs it. Taking the gift then ends the regular
+        // steps and opens the character gacha, from which PLAY AGAIN leads to the hub with every button.
+        PlayRun fourth = PlayRun.Start(Intro + "show\n" + Wake + Play + "wait 25\n" +
+            "click UIGameOver(Clone)/Banners/FreeGift\nwait 2\nclick PrizeScreen(Clone)/OpenButton\nwait 3\n" +
+            "click PrizeScreen(Clone)/PlayButton\nwait 2\nclick PrizeScreen(Clone)/RemindPopup/CancelButton\nwait 2\n" +
+            "click UIGameOver(Clone)/Banners/GachaChar\nwait 2\nclick UIGachaCharacter(Clone)/BackButton\nwait 1\n" +
+            "click UIGameOver(Clone)/PlayAgainButton\nwait 4\n" + Popup + "show\nquit\n", data);
+        s = Screens(fourth);
+        Assert.Matches(@"CharStage/Stage_\d+/\w+\(Clone\)", s[1]);
+        Assert.Contains("CustomEvent StartGame_", fourth.Log);
+        foreach (string step in new[] { "GETTING_FREE_GIFT", "REGULAR_STEP_END", "GACHA_AFTER_GIFT", "TEACH_RANDOM_CHARACTER" })
+            Assert.Equal(1, Pref(fourth, "_TutorialEvent_" + step + "_Finished_"));
+        foreach (string button in new[] { "PlayButton", "RandomButton", "GalleryButton", "GachaButton" })
+            Assert.Contains("UIMain(Clone)/" + button, s[2]);
+        Assert.DoesNotContain("Exception", third.Log + fourth.Log);
     }
 
     [Fact]

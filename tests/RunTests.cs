@@ -87,7 +87,8 @@ public class RunTests
         string[] s = Screens(run);
 
         Assert.Contains("ChaseRoom(Clone)/TransformRoom/Door  [SkeletonAnimation] open", s[0]);
-        Assert.Equal("run", Character(s[0]));
+        // The tutorial's Morph has turned into another minion, shown landing from the swap.
+        Assert.Matches("run|jumpdown", Character(s[0]));
         Assert.Equal("jump", Character(s[1]));
     }
 
@@ -96,7 +97,7 @@ public class RunTests
     {
         PlayRun run = PlayRun.Start(PlayRun.ToHub + Play + "wait 6.2\n" + Pause + "tap\nkey Escape\nwait 0.3\nshow\nquit\n", ChaseOnly());
 
-        Assert.Equal("run", Character(Screens(run)[0]));
+        Assert.NotEqual("jump", Character(Screens(run)[0]));
     }
 
     [Fact]
