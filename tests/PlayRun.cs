@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -29,8 +30,9 @@ public sealed class PlayRun
         return dir;
     }
 
-    /// <summary>Starts the game with these input lines; a data folder from an earlier run continues that save.</summary>
-    public static PlayRun Start(string input, string dataDir = null)
+    /// <summary>Starts the game with these input lines; a data folder from an earlier run continues that save. The game's
+    /// process gets the given environment variables besides.</summary>
+    public static PlayRun Start(string input, string dataDir = null, IDictionary<string, string> environment = null)
     {
         var run = new PlayRun { DataDir = dataDir ?? NewDataDir() };
         var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "play.dll"))
@@ -42,6 +44,8 @@ public sealed class PlayRun
             WorkingDirectory = AppContext.BaseDirectory,
         };
         info.Environment["GAME_DATA_DIR"] = run.DataDir;
+        foreach (var variable in environment ?? new Dictionary<string, string>())
+            info.Environment[variable.Key] = variable.Value;
         using (Process process = Process.Start(info))
         {
             var log = process.StandardError.ReadToEndAsync();

@@ -20,7 +20,7 @@ public class ServiceTests
 
     /// <summary>A data folder with the tutorial done, only the laser room open, <paramref name="character"/> chosen,
     /// the given ints, and the SDK settings file holding <paramref name="settings"/>.</summary>
-    internal static string Save(int character, string settings, Dictionary<string, int> ints)
+    static string Save(int character, string settings, Dictionary<string, int> ints)
     {
         ints["IsCharacterInitUnlocked"] = ints["IsRoomInitUnlocked"] = ints["UnlockedRoom_1"] = 1;
         ints["CurrentOwnedCharacter_" + character] = 1;
@@ -30,7 +30,7 @@ public class ServiceTests
         return dir;
     }
 
-    internal static int Int(string text, string pattern)
+    static int Int(string text, string pattern)
     {
         Match m = Regex.Match(text, pattern);
         Assert.True(m.Success, "no match for " + pattern);
@@ -88,26 +88,18 @@ public class ServiceTests
         Assert.True(tally >= 0, "no score tally");
         Assert.True(run.Log.IndexOf("Yodo1SDK: ShowInterstitialAd") > tally, "no interstitial after the tally");
     }
-}
 
-[CollectionDefinition("time server", DisableParallelization = true)]
-public class TimeServerCollection { }
-
-/// <summary>Runs alone: HTTP_PROXY is set in this process for the game it starts, and no other test may see it.</summary>
-[Collection("time server")]
-public class TimeServerTests
-{
     [Fact]
     public void J08_WithTheTimeServer_ARestSurvivesARestart_AndTheTimeBetweenStartsIsTakenOff()
     {
         TcpListener server = TimeServer.Start(0);
-        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+        var proxy = new Dictionary<string, string> { ["HTTP_PROXY"] = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port };
         try
         {
             // Hopper dies on the lasers; remote config makes his rest 600 s.
-            string dir = ServiceTests.Save(102, "CharacterColdDown=600,600,600\n", new Dictionary<string, int> { ["numCoins"] = 0 });
-            var first = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nclick UIMain(Clone)/PlayButton\nwait 20\nquit\n", dir);
-            int left = ServiceTests.Int(first.Prefs, @"""CharacterIndex_102_ColdDowmRemaining"":\s*(\d+)");
+            string dir = Save(102, "CharacterColdDown=600,600,600\n", new Dictionary<string, int> { ["numCoins"] = 0 });
+            var first = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nclick UIMain(Clone)/PlayButton\nwait 20\nquit\n", dir, proxy);
+            int left = Int(first.Prefs, @"""CharacterIndex_102_ColdDowmRemaining"":\s*(\d+)");
             long since = long.Parse(Regex.Match(first.Prefs, @"""CharacterIndex_102_ColdDowmLastTime"":\s*""(\d+)""").Groups[1].Value);
             Assert.InRange(left, 500, 600);
             Assert.InRange(since, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 120);
@@ -115,7 +107,7 @@ public class TimeServerTests
             // Five minutes between the two starts.
             string prefs = Path.Combine(dir, "playerprefs.json");
             File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"" + since + "\"", "\"" + (since - 300) + "\""));
-            var second = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nshow\nquit\n", dir);
+            var second = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nshow\nquit\n", dir, proxy);
 
             Match m = Regex.Match(second.Screen, @"Content/Char_102/LevelText  \[Text\] 00:(\d\d):(\d\d)");
             Assert.True(m.Success, "Hopper does not rest after the restart");
@@ -124,7 +116,6 @@ public class TimeServerTests
         }
         finally
         {
-            Environment.SetEnvironmentVariable("HTTP_PROXY", null);
             server.Stop();
         }
     }
