@@ -43,7 +43,11 @@ namespace UnityEngine
             EventSystem.s_pointerOverUI = false;
         }
 
-        // A drag across a UI object: begin drag, one drag by delta, end drag, sent to the nearest drag handler up the parents.
+        // Frames a drag lasts; fixed steps run between its moves, as under a finger.
+        const int DragFrames = 6;
+
+        // A drag across a UI object: begin drag, a move by an equal part of delta in each of DragFrames frames, end drag,
+        // sent to the nearest drag handler up the parents.
         public static void Drag(GameObject go, Vector2 delta)
         {
             if (go == null || !go.activeInHierarchy) throw new InvalidOperationException("Drag: object missing or inactive");
@@ -55,9 +59,13 @@ namespace UnityEngine
                 GameObject target = Handler<IDragHandler>(go) ?? Handler<IBeginDragHandler>(go) ?? Handler<IEndDragHandler>(go);
                 if (target == null) return;
                 Execute<IBeginDragHandler>(target, h => h.OnBeginDrag(data), false);
-                data.delta = delta;
-                data.position = start + delta;
-                Execute<IDragHandler>(target, h => h.OnDrag(data), false);
+                for (int i = 1; i <= DragFrames; i++)
+                {
+                    data.delta = delta / DragFrames;
+                    data.position = start + delta * ((float)i / DragFrames);
+                    Execute<IDragHandler>(target, h => h.OnDrag(data), false);
+                    Frame(FrameTime);
+                }
                 data.delta = Vector2.zero;
                 Execute<IEndDragHandler>(target, h => h.OnEndDrag(data), false);
             }
