@@ -704,6 +704,7 @@ public class RoomLoader : SingletonBehaviour<RoomLoader> {
 				duplicateRemoveList.Add(m_cachedRooms[j].m_prefabName);
 
 				retValue = true;
+				break;
 			}
 		}
 		for (int i = 0; i < duplicateRemoveList.Count; ++i) {

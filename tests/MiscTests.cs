@@ -111,13 +111,14 @@ public class MiscTests
         PlayRun third = PlayRun.Start(Intro + Play + "wait 20\nclick UIGameOver(Clone)/Banners/GachaChar\nwait 1\n" +
             "click UIGachaCharacter(Clone)/SpinButton\nwait 3\nclick UIGachaCharacter(Clone)/Result/BackButton\nwait 1\n" +
             "click UIGameOver(Clone)/PlayAgainButton\nwait 4\nshow\n" +
-            // The run after the minion starts in the boxing ring; its score wins the first new room.
-            Play + "wait 20\nclick UIGameOver(Clone)/ScoreAnim/RoomGacha/Popup/PlayButton\nwait 3\nshow\n" +
+            // The run after the minion starts in the boxing ring, passes it with timed jumps, and its score wins the first new room.
+            Play + "wait 7.5\nhold 0.3\nwait 1.1\nhold 0.3\nwait 20\nclick UIGameOver(Clone)/ScoreAnim/RoomGacha/Popup/PlayButton\nwait 3\nshow\n" +
             Popup + "click UIMain(Clone)/SelectRoomButton\nwait 3\nshow\n" + Popup +
             Wake + Play + "wait 7.8\ntap\nwait 25\nshow\nquit\n", data);
         s = Screens(third);
         Assert.Contains("CharStage/Stage_127/Tamer(Clone)", s[1]);
         Assert.Contains("Yodo1SDK analytics: StartLevel Boxing Ring", third.Log);
+        Assert.Contains("CustomEvent Pass_Room_BoxingRing_EASY", third.Log);
         Assert.Contains("UIScientistBottomMessageBlackBG(Clone)/Message  [Text] Win new rooms", s[2]);
         Assert.Contains("UIScientistBottomMessageBlackBG(Clone)/Message  [Text] Minions rest", s[3]);
         foreach (string step in new[] { "MAKE_A_MINION", "UNLOCK_NEW_ROOM", "TEACH_ROOM_GALLERY", "SELECT_NEW_ROOM", "TEACH_WAKEUP_CHARACTER", "WAKEUP_CHARACTER" })
