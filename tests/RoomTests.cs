@@ -50,12 +50,14 @@ public class RoomTests
     [Fact]
     public void J16_SlimeAndGhostRoomsGiveWingsAndTapsFlapOverTheFloorElseItKills()
     {
-        // Wings from the action zone on; without taps the runner comes down into the slime floor / a floor ghost.
+        // Wings from the action zone on; without taps the runner comes down into the slime floor / a floor ghost, and the
+        // body stays in the room (a ghost's victim slides on the floor until friction stops it).
         string taps = string.Concat(System.Linq.Enumerable.Repeat("tap\nwait 0.45\n", 8));
         foreach (var (room, name) in new[] { (4, "SlimeRoom"), (9, "GhostRoom") })
         {
-            PlayRun stay = Run(room, "wait 12\n");
+            PlayRun stay = Run(room, "wait 15\n");
             Assert.Contains("Death_Room_" + name + "_EASY", stay.Log);
+            Assert.DoesNotContain("Pass_Room", stay.Log);
 
             PlayRun fly = Run(room, "wait 6.9\nshow\n" + taps + "wait 2\n");
             Assert.Contains("Turbit(Clone)/Equip_wings  [SkeletonAnimation] fly", fly.Screen);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics2D: gravity, the fixed-step simulation (bodies, contacts, trigger/collision messages) and Raycast.
+// Stand-in for UnityEngine.Physics2D: gravity, the fixed-step simulation (bodies, contacts with friction, trigger/collision messages) and Raycast.
 // The layer collision matrix (Unity's project physics settings) comes from the game's Resources/Physics2DSettings.json.
 using System;
 using System.Collections.Generic;
@@ -124,11 +124,18 @@ namespace UnityEngine
             if (dynB) Separate(b.rb, n, pen * share);
         }
 
+        // Unity's default physics material: friction 0.4.
+        const float Friction = 0.4f;
+
+        // The body's speed into the contact is stopped, and friction takes at most Friction times that from its slide along it.
         static void Separate(Rigidbody2D rb, Vector2 dir, float distance)
         {
             rb.transform.position += new Vector3(dir.x * distance, dir.y * distance, 0f);
             float into = Vector2.Dot(rb.velocity, dir);
-            if (into < 0f) rb.velocity -= dir * into;
+            if (into >= 0f) return;
+            var along = new Vector2(-dir.y, dir.x);
+            float slide = Vector2.Dot(rb.velocity, along);
+            rb.velocity -= dir * into + along * (Mathf.Sign(slide) * Mathf.Min(Mathf.Abs(slide), -into * Friction));
         }
 
         // Depth of overlap (negative: the gap) and the normal from a to b.
