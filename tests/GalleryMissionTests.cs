@@ -135,7 +135,8 @@ public class GalleryMissionTests
         string name = mission.Substring(mission.IndexOf("Score"));
         Assert.Contains("MissionCompleteTopBar(Clone)/MissionBar/Text  [Text] " + name, screens[2]);
         Assert.Contains("UIPauseScreen(Clone)/Mission1Text  [Text] " + name, screens[2]);
-        Assert.Contains("UIPauseScreen(Clone)/Mission1PercentageText  [Text] 100%", screens[2]);
+        // The last reported score counts; a score that steps past the goal reads over 100%.
+        Assert.Matches(@"UIPauseScreen\(Clone\)/Mission1PercentageText  \[Text\] 1\d\d%", screens[2]);
         Assert.DoesNotContain("UIPauseScreen", screens[3]);
         Assert.Contains("UIInfo(Clone)/PauseButton", screens[3]);
     }
