@@ -13,9 +13,9 @@ public class AttachVacuum : MonoBehaviour
     private void OnEnable()
 
     {
-        // Re-enabling discards the old vacuum and builds a fresh one, so a reused pickup never
+        // Re-enabling discards the old vacuum it still holds and builds a fresh one, so a reused pickup never
         // hands out one already attached.
-        if (m_vacuum != null)
+        if (m_vacuum != null && m_vacuum.transform.parent == this.gameObject.transform)
         {
             Destroy(m_vacuum.gameObject);
         }
