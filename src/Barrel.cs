@@ -207,7 +207,15 @@ public class Barrel : MonoBehaviour
 
     public bool Launch()
     {
-        return Launch(m_launchSpeed);
+        if (!Launch(m_launchSpeed))
+            return false;
+        m_timer = 0f;
+        m_warningIntervalTimer = 0f;
+        m_curWarningInterval = kWarningInterval;
+        m_warningFlag = 1;
+        m_renderer.SetActive(true);
+        m_warning.SetActive(false);
+        return true;
     }
 
     // launch the player character
