@@ -386,7 +386,9 @@ public class BarrelRoom : RoomBase {
   public override void Reset() {
     base.Reset();
     m_barrels.Clear();
-    // Requires m_firstBarrel to be set.
-    m_firstBarrel.Reset();
+    // A room without a first barrel has nothing more to reset here.
+    if (m_firstBarrel) {
+      m_firstBarrel.Reset();
+    }
   }
 }
