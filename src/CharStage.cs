@@ -33,6 +33,7 @@ public class CharStage : MonoBehaviour
     Transform m_stagetube_star;
     Transform m_stagetube_claw;
     Renderer m_stagetube_starbg;
+    int m_stagetube_starbg_baseOrder;
 
     public Sprite NormalCylinderCover;
     public Sprite NormalBackGlass;
@@ -229,6 +230,10 @@ public class CharStage : MonoBehaviour
         m_stagetube_star = m_stageTube.m_levelNode;
         m_stagetube_claw = m_stageTube.m_clawNode;
         m_stagetube_starbg = m_stageTube.m_skin_starBG;
+        if (m_stagetube_starbg != null)
+        {
+            m_stagetube_starbg_baseOrder = m_stagetube_starbg.sortingOrder;
+        }
 
         // Scale changes multiply the prefab's values, except the cover, which is set to an
         // absolute scale of 1. For example, a star of scale 1 becomes 1.2, and the back glass
@@ -290,7 +295,7 @@ public class CharStage : MonoBehaviour
         // inherited level sortorder
         if (m_stagetube_starbg != null)
         {
-            m_stagetube_starbg.sortingOrder += 12;
+            m_stagetube_starbg.sortingOrder = m_stagetube_starbg_baseOrder + 12;
             m_stageTube.CoolDownTextSortorder = m_stagetube_starbg.sortingOrder + 1;
         }
 
