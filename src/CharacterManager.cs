@@ -270,15 +270,19 @@ public class CharacterManager : Singleton<CharacterManager> {
     }
 
     /// <summary>
-    /// Init resets m_index to -1, so the following Save returns at once. Keys already stored keep
-    /// their old values until the next Init reloads from the XML.
+    /// The index and skill ID are kept across Init, so the following Save writes the reset values
+    /// over the stored keys.
     /// </summary>
     public void Reset() {
         foreach (var characterInfo in m_characterList) {
             characterInfo.m_isUnlocked = false;
 
             characterInfo.ClearColdDown();
+            int _index = characterInfo.m_index;
+            int _skillID = characterInfo.m_skillID;
             characterInfo.Init();
+            characterInfo.m_index = _index;
+            characterInfo.m_skillID = _skillID;
             characterInfo.Save();
         }
 
@@ -1159,13 +1163,14 @@ public class CharacterManager : Singleton<CharacterManager> {
         }
 
         /// <summary>
-        /// Subtracts the absolute gap between the given timestamp and the stored start time, so a
-        /// timestamp earlier than the start still counts down. Example: preset 60, last time 1000,
+        /// Sets the remaining time to the preset minus the absolute gap between the given timestamp
+        /// and the stored start time, so a timestamp earlier than the start still counts down.
+        /// Example: preset 60, last time 1000,
         /// timestamp 1045 leaves 15 seconds; timestamp 1070 clears the cooldown.
         /// </summary>
         public void SyncColdDown(long timeStamp) {
             long passedTime = timeStamp - m_coldDownLastTime;
-            m_coldDownRemainingTime -= Mathf.Abs(passedTime);
+            m_coldDownRemainingTime = m_coldDownPresetTime - Mathf.Abs(passedTime);
 
             if (m_coldDownRemainingTime <= 0f) {
                 ClearColdDown();
