@@ -435,6 +435,11 @@ public class CharsScroll : MonoBehaviour, IEventSystemHandler, IBeginDragHandler
 
         m_lockonTube = GetTubeById(charId);
 
+        if (m_lockonTube == null)
+        {
+            return;
+        }
+
         StopCoroutine("OnSrolling");
         StartCoroutine("OnSrolling", isJumpTo);
     }
@@ -446,8 +451,8 @@ public class CharsScroll : MonoBehaviour, IEventSystemHandler, IBeginDragHandler
             return (-CELL_WIDTH * tube.IndexInScroll) + CELL_OFFSETX;
         }
 
-        // NaN when there is no tube; GoToTube can pass an unknown id, so a null lockon reaches the
-        // tween.
+        // NaN when there is no tube; GoToTube returns early for an unknown id, so a null lockon
+        // does not reach the tween.
         return float.NaN;        
     }
 
@@ -679,9 +684,9 @@ public class CharsScroll : MonoBehaviour, IEventSystemHandler, IBeginDragHandler
             
         }
 
-        // A random pick that is not 0 is replaced by the currently selected character; the random
-        // id is used only when the pick is 0.
-        if (selectID != 0)
+        // When no random character is available, the currently selected character is used
+        // instead.
+        if (selectID == 0)
         {
             selectID = Singleton<CharacterManager>.Instance().GetSelectedCharacter();
         }
@@ -696,9 +701,13 @@ public class CharsScroll : MonoBehaviour, IEventSystemHandler, IBeginDragHandler
 
         if (selectID == 0)
         {
-            // With no last selection this uses a random available character and assumes the
-            // manager returns one.
-            selectID = Singleton<CharacterManager>.Instance().GetRandomAvailableCharacter().m_index;
+            // With no last selection this uses a random available character, if the manager
+            // returns one.
+            CharacterManager.CharacterInfo randInfo = Singleton<CharacterManager>.Instance().GetRandomAvailableCharacter();
+            if (randInfo != null)
+            {
+                selectID = randInfo.m_index;
+            }
 
 
             Debug.Log(">>>>>>>> No last char selected!!");

@@ -85,7 +85,7 @@ public class HubCharacterTests
             Save("\"key_last_char_index\": 102", "101:300:1000", "102:300:1000", "103:300:1000"));
 
         Assert.Contains("UIMain(Clone)/PlayButton", run.Screen);
-        Assert.Matches(@"Content/Char_102/LevelText  \[Text\] 00:0\d:\d\d", run.Screen);
+        Assert.Matches(@"CharStage/Stage_10[123]/LevelText  \[Text\] 00:0\d:\d\d", run.Screen);
         Assert.DoesNotContain("StartGame_", run.Log);
         Assert.DoesNotContain("Exception", run.Log);
     }

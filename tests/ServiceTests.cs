@@ -109,7 +109,7 @@ public class ServiceTests
             File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"" + since + "\"", "\"" + (since - 300) + "\""));
             var second = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nshow\nquit\n", dir, proxy);
 
-            Match m = Regex.Match(second.Screen, @"Content/Char_102/LevelText  \[Text\] 00:(\d\d):(\d\d)");
+            Match m = Regex.Match(second.Screen, @"CharStage/Stage_102/LevelText  \[Text\] 00:(\d\d):(\d\d)");
             Assert.True(m.Success, "Hopper does not rest after the restart");
             Assert.InRange(int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value), left - 300 - 60, left - 300 + 25);
             Assert.DoesNotContain("NetworkManager get time error", first.Log + second.Log);
