@@ -138,13 +138,14 @@ public class Chaser : Killer
                 {
                     skillEscape.Sprint();
                     // Reset rebuilds the animation state, which drops the handlers added in Start;
-                    // EatEvent is re-added below so later bites still resolve.
+                    // both handlers are re-added below so later bites still resolve.
                     m_skeletonAnimation.Reset();
                     // SetAnimation skips when the name matches m_currentAnimation, so after the
                     // Reset a run that was already recorded as current is not replayed here.
                     SetAnimation(RUN_ANIMATION, true);
                     GetComponent<Rigidbody2D>().velocity = Vector3.right * m_speed;
                     m_skeletonAnimation.state.Event += EatEvent;
+                    m_skeletonAnimation.state.Event += SickEvent;
 
                     return;
                 }
@@ -153,8 +154,9 @@ public class Chaser : Killer
                 if (skillCactus && skillCactus.IsEffective(this))
                 {
                     skillCactus.SetEaten();
-                    // The handler is added again while the earlier subscription may still be
-                    // attached, so a later "eat" event can run this method more than once.
+                    // Any earlier subscription is removed before the handler is added, so a later
+                    // "eat" event runs this method once.
+                    m_skeletonAnimation.state.Event -= EatEvent;
                     m_skeletonAnimation.state.Event += EatEvent;
                     SetState(eChaserState.STATE_IDLE);
                     return;
