@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Tracks one group of coins; the bonus fires only when the countdown from CoinNumber reaches
-/// exactly zero, so it fires once per Awake.
+/// exactly zero, so it fires once per Awake or Reset.
 /// </summary>
 public class CoinSequence : MonoBehaviour, Resettable
 {
@@ -21,13 +21,13 @@ public class CoinSequence : MonoBehaviour, Resettable
 	public void	Reset()
 	{
 		DestroyCoin ();
+		CoinsInSequence = CoinNumber;
 		m_isCreated = false;
 	}
 
 	void Awake()
 	{
-		// The countdown is set only here and Reset does not restore it, so a reset group keeps its
-		// old count.
+		// The countdown is set here and restored by Reset.
 		CoinsInSequence = CoinNumber;
 		m_coinInstances = GetComponentsInChildren<CoinInstantiate> ();
 		m_isCreated = false;
