@@ -281,10 +281,11 @@ public class Global : MonoBehaviour
         //We get DateTime here and convert it into timespan.
         TimeSpan cu_tsp = new TimeSpan(System.DateTime.UtcNow.Ticks);
         //到现在为止的总秒数
-        string old_tsp = PlayerPrefs.GetString("LastFreeGiftTimeSpan", cu_tsp.TotalSeconds.ToString());
+        string old_tsp = PlayerPrefs.GetString("LastFreeGiftTimeSpan", string.Empty);
 
         double oldTimeSpan = cu_tsp.TotalSeconds;
-        double.TryParse(old_tsp, out oldTimeSpan);
+        if (old_tsp.Length > 0)
+            double.TryParse(old_tsp, out oldTimeSpan);
 
         double offset = cu_tsp.TotalSeconds - oldTimeSpan;
 
