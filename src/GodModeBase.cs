@@ -132,16 +132,7 @@ public class GodModeBase : SkillBase {
 			// On entering the final room, the slow point is set m_slowDiantance before the next
 			// room's position; with the default 5, that is five units short of it.
 			if (m_counter >= m_roomCout - 1) {
-				m_curRoom = kGameController.GetActiveRoom();	
-				if ( m_curRoom != null )
-				{
-					m_slowPos = m_curRoom.GetNextRoomPosition();
-					m_slowPos.x -= m_slowDiantance;
-					if ( m_curRoom is BoxingRing )
-					{
-						((BoxingRing)m_curRoom).RemoveMaxRange();
-					}
-				}
+				SetSlowPos();
 			}
 			break;
 		case eState.STATE_SLOW:
@@ -178,6 +169,24 @@ public class GodModeBase : SkillBase {
 		// current velocity.
 		if (Mathf.Abs(m_direction.y) < 0.5)
 			m_rigidbody.velocity = m_speed * m_direction;
+
+		// Entering the final room while sprinting sets the slow point for that room.
+		if (m_counter == m_roomCout && m_curState == eState.STATE_SPRINT)
+			SetSlowPos();
+	}
+
+	private void SetSlowPos()
+	{
+		m_curRoom = kGameController.GetActiveRoom();
+		if ( m_curRoom != null )
+		{
+			m_slowPos = m_curRoom.GetNextRoomPosition();
+			m_slowPos.x -= m_slowDiantance;
+			if ( m_curRoom is BoxingRing )
+			{
+				((BoxingRing)m_curRoom).RemoveMaxRange();
+			}
+		}
 	}
 
 	public virtual void SetGodMode()
