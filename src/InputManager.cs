@@ -161,10 +161,10 @@ public class InputManager : Singleton<InputManager>
 
             if (!Application.isEditor && Application.platform != RuntimePlatform.WindowsPlayer) 
             {
-                // On touch devices the first touch that lands over UI stops the loop, which drops
-                // all later touches in that frame too.
+                // On touch devices a touch that lands over UI is skipped; later touches in that
+                // frame are still handled.
                 if(EventSystem.current.IsPointerOverGameObject(touch.id))
-                    break;
+                    continue;
             }
             
             GameController gc = SingletonBehaviour<GameController>.Instance();
