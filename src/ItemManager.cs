@@ -51,8 +51,8 @@ public class ItemManager : Singleton<ItemManager>
         public bool isOwned;
         public bool isEquipped;
         /// <summary>
-        /// Level is never written to or read from preferences, so after Init every item starts at
-        /// level 0, even owned ones.
+        /// Level is written to and read from preferences with the ownership flags; a missing key
+        /// reads as level 0.
         /// </summary>
         public int _Level;
 
@@ -184,7 +184,8 @@ public class ItemManager : Singleton<ItemManager>
             // A missing key reads as 0, so a fresh install starts with nothing owned or equipped.
             bool isOwned = PlayerPrefs.GetInt("isCurrentItemOwned" + i, 0) == 1? true : false;
             bool isEquipped = PlayerPrefs.GetInt("isCurrentItemEquipped" + i, 0) == 1? true : false;
-            itemList.Add(new Item(i, itemNameArray[i], itemImageArray[i], itemDesc[i], isOwned, isEquipped));
+            int level = PlayerPrefs.GetInt("currentItemLevel" + i, 0);
+            itemList.Add(new Item(i, itemNameArray[i], itemImageArray[i], itemDesc[i], isOwned, isEquipped, level));
         }
     }
 
@@ -198,6 +199,7 @@ public class ItemManager : Singleton<ItemManager>
         {
             PlayerPrefs.SetInt("isCurrentItemOwned" + i, System.Convert.ToInt32(itemList[i].isOwned));
             PlayerPrefs.SetInt("isCurrentItemEquipped" + i, System.Convert.ToInt32(itemList[i].isEquipped));
+            PlayerPrefs.SetInt("currentItemLevel" + i, itemList[i]._Level);
         }
     }
 
