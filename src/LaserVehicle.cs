@@ -46,7 +46,8 @@ public class LaserVehicle : MonoBehaviour
 			}
 
             // 레이저 회전
-            float rotZ = m_laser.rotation.z;
+            float rotZ = m_laser.eulerAngles.z;
+            if (rotZ > 180f) rotZ -= 360f;
             if (m_rotateDirection > 0 && rotZ < m_maxAngle)
                 m_laser.Rotate(Vector3.forward, m_angularVelocity * Time.deltaTime * m_rotateDirection);
             if (m_rotateDirection < 0 && rotZ > 0f)
