@@ -613,7 +613,8 @@ public class MissionManager : MonoBehaviour {
                         {
                             m_cdpMissionDic.Remove(info.m_id);
                             m_cooldownMissions.Remove(info);
-                            m_missionPool.Add(info);
+                            if (!m_pickedMissions.Contains(info))
+                                m_missionPool.Add(info);
                             // Step back after removing so the next cooling mission is still
                             // checked.
                             i--;
@@ -833,8 +834,11 @@ public class MissionManager : MonoBehaviour {
     {
         if (m_cooldownMissions != null && m_cooldownMissions.Count > 0)
         {
-            // Cooling missions go straight back to the pool and all counts are cleared.
-            m_missionPool.AddRange(m_cooldownMissions);
+            // Cooling missions go straight back to the pool, except those a counter still holds,
+            // and all counts are cleared.
+            foreach (MissionInfo info in m_cooldownMissions)
+                if (!m_pickedMissions.Contains(info))
+                    m_missionPool.Add(info);
             m_cooldownMissions.Clear();
             m_cdpMissionDic.Clear();
         }
