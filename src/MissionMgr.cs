@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -298,8 +299,8 @@ public class MissionMgr : MonoBehaviour {
     /// <summary>
     /// Parses every Mission child of the root. A Mission without an ID element is skipped. Each tag
     /// reads the text of its first child, so an empty tag throws on null. The numeric tags use
-    /// int.Parse and float.Parse, which throw on bad text and follow the current culture. Unknown
-    /// tags are ignored.
+    /// int.Parse and float.Parse, which throw on bad text; the float tags use the invariant culture.
+    /// Unknown tags are ignored.
     /// </summary>
     private void InstantiateMissions()
     {
@@ -361,11 +362,11 @@ public class MissionMgr : MonoBehaviour {
                         }
                         else if (sn.Name.Equals("MinF"))
                         {
-                            m._missionParams._goal.minf = float.Parse(sn.FirstChild.Value);
+                            m._missionParams._goal.minf = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else if (sn.Name.Equals("MaxF"))
                         {
-                            m._missionParams._goal.maxf = float.Parse(sn.FirstChild.Value);
+                            m._missionParams._goal.maxf = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else if (sn.Name.Equals("MinY"))
                         {
@@ -394,12 +395,12 @@ public class MissionMgr : MonoBehaviour {
                             RoDMCloseBrushWithLaser cbwl = m as RoDMCloseBrushWithLaser;
                             if (cbwl != null)
                             {
-                                cbwl.Distance = float.Parse(sn.FirstChild.Value);
+                                cbwl.Distance = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                             }
                             RoDMCloseBrushWithFireBall cbwf = m as RoDMCloseBrushWithFireBall;
                             if (cbwf != null)
                             {
-                                cbwf.Distance = float.Parse(sn.FirstChild.Value);
+                                cbwf.Distance = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                             }
                         }
                         else if(sn.Name.Equals("LastingTime"))
@@ -407,12 +408,12 @@ public class MissionMgr : MonoBehaviour {
                             RoDMCloseBrushWithLaser cbwl = m as RoDMCloseBrushWithLaser;
                             if (cbwl != null)
                             {
-                                cbwl.LastingTime = float.Parse(sn.FirstChild.Value);
+                                cbwl.LastingTime = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                             }
                             RoDMCloseBrushWithFireBall cbwf = m as RoDMCloseBrushWithFireBall;
                             if (cbwf != null)
                             {
-                                cbwf.LastingTime = float.Parse(sn.FirstChild.Value);
+                                cbwf.LastingTime = float.Parse(sn.FirstChild.Value, CultureInfo.InvariantCulture);
                             }
                         }
                         else
