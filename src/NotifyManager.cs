@@ -60,8 +60,8 @@ public class NotifyManager : Singleton<NotifyManager>
     }
 
     /// <summary>
-    /// Parses only the first character after removing the "iPhone OS " prefix; a non-digit there
-    /// leaves 0.
+    /// Parses the major version (the text before the first '.') after removing the "iPhone OS " prefix;
+    /// a non-numeric value there leaves 0.
     /// </summary>
     public static float iOSVersion
     {
@@ -70,7 +70,8 @@ public class NotifyManager : Singleton<NotifyManager>
             float outVersion = -1;
             var strOSVersion = SystemInfo.operatingSystem;
             strOSVersion = strOSVersion.Replace("iPhone OS ", string.Empty);
-            float.TryParse(strOSVersion.Substring(0, 1), out outVersion);
+            int dotIndex = strOSVersion.IndexOf('.');
+            float.TryParse(dotIndex > 0 ? strOSVersion.Substring(0, dotIndex) : strOSVersion, out outVersion);
             return outVersion;
         }
     }
