@@ -7,6 +7,7 @@ public class RandomRendererMatrial : MonoBehaviour
 	[SerializeField] private Material[] m_materials;
 	[SerializeField] private float m_interval;
 	private int m_amountMaterial;
+	private Material m_currentMaterial;
 
 	private void Start()
 	{
@@ -23,5 +24,10 @@ public class RandomRendererMatrial : MonoBehaviour
 		// Each swap instantiates a new material copy.
 		Material material = Instantiate(m_materials[Random.Range(0, m_amountMaterial)]);
 		m_targetRenderer.material = material;
+		if (m_currentMaterial)
+		{
+			Destroy(m_currentMaterial);
+		}
+		m_currentMaterial = material;
 	}
 }
