@@ -54,15 +54,15 @@ public class Rat : MonoBehaviour
 			if (m_vacuum == null)
 			{
 				m_vacuum = other.GetComponent<Vacuum>();              
-			}
-			if(m_vacuum)
-			{
-				// Touching a vacuum catches, flees and eats at once and destroys this object, so
-				// the movement in Update only runs if m_vacuum is set elsewhere.
-				m_vacuum.CatchGhost();                               
-				m_vacuum.GhostFlee();                               
-				m_vacuum.EatGhost();
-				Destroy(gameObject);
+				if(m_vacuum)
+				{
+					// Touching a vacuum catches this object and attaches it to the vacuum; the
+					// movement in Update then pulls it in, and flees and eats at the death point.
+					m_vacuum.CatchGhost();                               
+					transform.SetParent(m_vacuum.transform, true);
+					m_ratioScale2LocalPositionX = (transform.localScale.x - m_minScalseDeath) /
+						(transform.localPosition.x - m_localPositionDeath.x);
+				}
 			}
 		}
 	}
