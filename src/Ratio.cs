@@ -116,6 +116,7 @@ public class Ratio {
             divisor_int *= 10;
         }
         int total = 0;
+        int[] scaled = new int[ratios.Count];
         //float to int, 数量级减少, 导致所有数据变为, 大于零的小于1的误差
         for (var i = 0; i < ratios.Count; ++i) {
             float ratio = float.Parse(ratios[i].ToString());
@@ -123,7 +124,7 @@ public class Ratio {
             ratio = float.Parse(temp) * divisor_int;
             // The cast truncates any leftover fraction.
             int ratio_index = (int)ratio;
-            ratios[i] = ratio_index;
+            scaled[i] = ratio_index;
             total += ratio_index;
         }
         if (total <= 0) {
@@ -133,7 +134,7 @@ public class Ratio {
         System.Int32 range = UnityEngine.Random.Range(0, total);
         System.Int32 ratio_total = 0;
         for (var i = 0; i < ratios.Count; ++i) {
-            System.Int32 ratio = (int)ratios[i];
+            System.Int32 ratio = scaled[i];
             if (ratio <= 0) {
                 continue;
             }
