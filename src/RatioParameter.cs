@@ -117,6 +117,15 @@ public class RatioParameters<T> : MonoBehaviour where T : RatioParameter {
     protected virtual void CheckRatios() {
         m_probability.Clear();
 
+        if (m_prefabList != null) {
+            for (int i = 0; i < m_prefabList.Length; i++) {
+                if (m_prefabList[i] != null) {
+                    UnityEngine.Object.Destroy(m_prefabList[i]);
+                }
+            }
+            m_prefabList = null;
+        }
+
         bool toAssignValue = false;
         for (int i = 0; i < presets.Length; i++) {
             if (presets[i].ratio == 0) {
@@ -139,7 +148,7 @@ public class RatioParameters<T> : MonoBehaviour where T : RatioParameter {
                 m_probability.Add(presets[i].ratio);
 
                 // Instantiates an inactive copy of each target under this object, with indices
-                // aligned to presets. Every rerun of CheckRatios creates new copies.
+                // aligned to presets; copies from an earlier run were destroyed above.
                 if (m_needFirstInstantiate) {
                     if (m_prefabList == null) {
                         m_prefabList = new UnityEngine.GameObject[presets.Length];
