@@ -41,7 +41,8 @@ public class RoDMNoneTentaclesAgitated : RoDMission
 		// the flag.
 		if(ge == GameEvent.GE_EXITACTIONZONE 
 			&& ep._nParam == 15 //tentacle game
-			&& !_bAgitated)
+			&& !_bAgitated
+			&& _ms == RoDMissionState.MS_GOAL)
 		{
 			SetState(RoDMissionState.MS_COMPELETE);
 		}
