@@ -37,6 +37,10 @@ public class RoomGallery_RoomCell : MonoBehaviour {
 	
 	private bool isPlaceHolder = false;
 
+	private bool m_trackBaseSet = false;
+	private int m_trackBase_1;
+	private int m_trackBase_2;
+
 	public float cellWidth;
 	public float cellSpacing;
 	private float sc;
@@ -201,10 +205,14 @@ public class RoomGallery_RoomCell : MonoBehaviour {
 		}
 		m_nameLab.text = RoomName;
 
-		// Adds to the current order instead of setting it, so each call raises it again by
-		// index*2.
-		m_trackImage_1.SortingOrder		+= index*2;
-		m_trackImage_2.SortingOrder		+= index*2;
+		// Offsets the original order by index*2, so repeated calls give the same order.
+		if(!m_trackBaseSet) {
+			m_trackBase_1	= m_trackImage_1.SortingOrder;
+			m_trackBase_2	= m_trackImage_2.SortingOrder;
+			m_trackBaseSet	= true;
+		}
+		m_trackImage_1.SortingOrder		= m_trackBase_1 + index*2;
+		m_trackImage_2.SortingOrder		= m_trackBase_2 + index*2;
 	}
 
 	public void RestCanvas () {
