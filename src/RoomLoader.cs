@@ -453,6 +453,18 @@ public class RoomLoader : SingletonBehaviour<RoomLoader> {
 			if (!IsAssetLoaded (strNextRoomName)){
 				//If the current room hasn't been loaded, Create other room
 				List<string> notUsedRooms = GetCachedButNotUsedRoomNames ();
+				if (notUsedRooms.Count <= 0) {
+					//All cached rooms are in use, create another instance of a cached room
+					for (int j = 0; j < m_cachedRooms.Count; ++j) {
+						if (!IsOtherRoom(m_cachedRooms[j].m_prefabName)) {
+							notUsedRooms.Add(m_cachedRooms[j].m_prefabName);
+						}
+					}
+				}
+				if (notUsedRooms.Count <= 0) {
+					Debug.LogError("RoomLoader, LoadNextRoom: no cached room available for " + strNextRoomName);
+					continue;
+				}
 				int index = Random.Range (0, notUsedRooms.Count);
 				strNextRoomName = notUsedRooms[index];
 			}
