@@ -126,7 +126,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 
                 for (int j = 0; j < missionNode.ChildNodes.Count; j++)
                 {
-                    XmlElement childNode = (XmlElement)missionNode.ChildNodes[j];
+                    XmlElement childNode = missionNode.ChildNodes[j] as XmlElement;
                     if (childNode == null)
                     {
                         continue;
@@ -175,7 +175,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 
                 for (int j = 0; j < characterSkillNode.ChildNodes.Count; j++)
                 {
-                    XmlElement skillNode = (XmlElement)characterSkillNode.ChildNodes[j];
+                    XmlElement skillNode = characterSkillNode.ChildNodes[j] as XmlElement;
                     if (skillNode == null)
                     {
 						continue;
@@ -185,7 +185,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 
 					for (int k = 0; k < skillNode.ChildNodes.Count; k++)
 					{
-						XmlElement childNode = (XmlElement)skillNode.ChildNodes[k];
+						XmlElement childNode = skillNode.ChildNodes[k] as XmlElement;
 						if (childNode == null)
 						{
 							continue;
