@@ -247,8 +247,8 @@ public class RouletteControl : MonoBehaviour {
         if (UI != null)
         {
             UI.PauseButton.gameObject.SetActive(true);
-            // Pausing stays off even after the button is shown again.
-            UI.isEnablePause = false;
+            // Pausing is allowed again once the button is shown.
+            UI.isEnablePause = true;
         }
 
         charRigidBody.isKinematic = defaultKinematic;
