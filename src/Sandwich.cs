@@ -16,6 +16,8 @@ public class Sandwich : MonoBehaviour {
     [SerializeField] private AudioClip m_soundSquishCharacter;
     [SerializeField] private AudioClip m_soundJellyStuck;
     private bool m_soundSquished;
+    private bool m_deathAnimStarted;
+    private bool m_deathMeatStarted;
 
 
     /// <summary>
@@ -33,6 +35,8 @@ public class Sandwich : MonoBehaviour {
         m_sandwichUp = FindSandwichUp();
         SingletonBehaviour<AudioManager>.Instance().Play(m_soundJellyStuck, transform);
         m_soundSquished = false;
+        m_deathAnimStarted = false;
+        m_deathMeatStarted = false;
     }
 
     void Update()
@@ -60,7 +64,11 @@ public class Sandwich : MonoBehaviour {
             else
             {
                 // set animation death
-                m_character.SetAnimation("death", false);
+                if (!m_deathAnimStarted)
+                {
+                    m_character.SetAnimation("death", false);
+                    m_deathAnimStarted = true;
+                }
 
                 if (m_sandwichUp)
                 {
@@ -98,7 +106,11 @@ public class Sandwich : MonoBehaviour {
         if(m_showPart)
         {
             m_character.ShowShadow(false);
-            m_character.SetAnimation("death_meat", false);
+            if (!m_deathMeatStarted)
+            {
+                m_character.SetAnimation("death_meat", false);
+                m_deathMeatStarted = true;
+            }
         }
         else
         {
