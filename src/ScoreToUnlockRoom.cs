@@ -485,8 +485,9 @@ public class ScoreToUnlockRoom : MonoBehaviour
                 TutorialManager.SetTutorial(TutorialManager.eEventSequence.UNLOCK_NEW_ROOM, true);
             }
 
-            // mainR is used here without the null check made above.
-            mainR.isGoingToRoomGallery = true;
+            // mainR is used here with the same null check made above.
+            if (mainR)
+                mainR.isGoingToRoomGallery = true;
         }
 
 
