@@ -53,7 +53,7 @@ public class SkillEatFish : SkillCombo
 
     public void StartActive()
     {
-        if (m_enable)
+        if (m_enable || IsInvoking("OnStartActive"))
             return;
 
         // If is the fish, do not let skill take effect.

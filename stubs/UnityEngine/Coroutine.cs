@@ -164,6 +164,11 @@ namespace UnityEngine
             s_invokes.RemoveAll(p => p.cancelled);
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return s_invokes.Exists(p => !p.cancelled && p.owner == (object)owner && p.method == method);
+        }
+
         // Calls the Invoke/InvokeRepeating calls that are due (game time).
         internal static void RunInvokes()
         {

@@ -47,5 +47,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Scheduler.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Scheduler.CancelInvokes(this, methodName); }
+        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
     }
 }
