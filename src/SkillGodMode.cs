@@ -82,6 +82,13 @@ public class SkillGodMode : SkillBase
 			return;
 		}
 		m_counter++;
+		if (m_counter == m_roomCout) {
+			Room curRoom = Helper.GetGameController().GetActiveRoom();
+			if (curRoom) {
+				m_slowPos = curRoom.GetNextRoomPosition();
+				m_slowPos.x -= m_slowDiantance;
+			}
+		}
 		m_direction = DirectionNormal;
 		
 		// The stored speed is set only for a mostly horizontal direction; vertical rooms keep the
