@@ -17,6 +17,7 @@ public class SpikeBall : MonoBehaviour {
 
     private float m_speedFall;
 	private bool m_canMove;
+	private bool m_hasStartedOnScreen;
 
 	[SerializeField] bool m_isGreen = false;
     private bool isTriggerMission = false;
@@ -188,8 +189,9 @@ public class SpikeBall : MonoBehaviour {
 			{
 				// m_isEgg is cleared right away so hatching is only scheduled once, and a spider
 				// in an egg starts to move only when it hatches.
-				if (!m_canMove || m_isEgg)
+				if (!m_hasStartedOnScreen && (!m_canMove || m_isEgg))
 				{
+					m_hasStartedOnScreen = true;
 					m_crawlSound.Play();
 					if (m_isEgg)
 					{
@@ -246,7 +248,7 @@ public class SpikeBall : MonoBehaviour {
 		{
 			var s = m_warningAni.transform.localPosition;
 			// 3.28 and 5.28 place the warning icon for the right edge and for any other X.
-			s.x = (transform.position.x == m_right ? 3.28f : 5.28f);
+			s.x = (transform.position.x == m_centerPointX + m_right ? 3.28f : 5.28f);
 			m_warningAni.transform.localPosition = s;
 			m_warningAni.SetActive(true);
 		}
@@ -339,7 +341,7 @@ public class SpikeBall : MonoBehaviour {
 			
 
 			var force = m_forceAfterHitCharacter;
-			force.x *= transform.position.x == m_right ? - 1f : 1f;
+			force.x *= transform.position.x == m_centerPointX + m_right ? - 1f : 1f;
 			
 			if (boy && !boy.IsNotControl() ){
 					var skillBirthKid = boy.GetComponent<SkillBirthKid>();
