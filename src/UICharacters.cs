@@ -44,10 +44,12 @@ public class UICharacters : MonoBehaviour {
 	}
 
 	void Start() {
-		// Handlers are attached in Start, so coin and key texts update only on later
-		// notifications; nothing here fills them on open.
+		// Handlers are attached in Start for later notifications; the coin and key texts are
+		// also filled here on open.
 		m_coinChangedSubject.OnNotify += OnCoinChanged;
 		m_keyChangedSubject.OnNotify += OnKeyChanged;
+		OnCoinChanged();
+		OnKeyChanged();
 		Refresh();
 	}
 
