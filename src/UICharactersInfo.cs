@@ -21,8 +21,8 @@ public class UICharactersInfo : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Nothing is ever reset to grey here: dots are only coloured yellow. So a refresh for a
-	/// character with fewer unlocks leaves earlier yellow dots in place.
+	/// Dots are reset to grey and then coloured yellow, so a refresh for a character with fewer
+	/// unlocks shows only that character's own yellow dots.
 	/// </summary>
 	void _refresh()
 	{
@@ -76,12 +76,12 @@ public class UICharactersInfo : MonoBehaviour {
 				}
 			}
 			
-			for(int i=0; i<totalUnlocked; i++) {
+			for(int i=0; i<chaData.SkinUnlocks.Length; i++) {
 				Transform dotIconTrans = skinBGTrans.FindChild("IconDot"+(i+1));
 				if(dotIconTrans!=null) {
 					Image dotIconImg = dotIconTrans.GetComponent<Image>();
 					if(dotIconImg != null) {
-						dotIconImg.color = Color.yellow;
+						dotIconImg.color = i<totalUnlocked ? Color.yellow : Color.grey;
 					}
 				}
 			}
@@ -89,6 +89,10 @@ public class UICharactersInfo : MonoBehaviour {
 		
 		Transform skillBGTrans = transform.FindChild("UICharacterInfo/SkillsPanel");
 		if(skillBGTrans!=null) {
+			foreach(Transform dotTrans in skillBGTrans) {
+				Image dotImg = dotTrans.GetComponent<Image>();
+				if(dotImg != null && dotTrans.name.StartsWith("IconDot")) dotImg.color = Color.grey;
+			}
 			// SkillLevel dots are coloured from IconDot1 upward. Example: SkillLevel 3 colours
 			// IconDot1 to IconDot3. A SkillLevel of 0 colours none.
 			for(int i=0; i<chaData.SkillLevel; i++) {
@@ -136,6 +140,10 @@ public class UICharactersInfo : MonoBehaviour {
 			
 			// Stories indexes 0, 1 and 2 map to the origin, quote and gossip texts and to IconDot1
 			// to IconDot3. Stories needs at least three entries.
+			for(int i=0; i<3; i++) {
+				Transform iconDotTrans = storyBGTrans.FindChild("IconDot"+(i+1));
+				if(iconDotTrans!=null && iconDotTrans.GetComponent<Image>()!=null) iconDotTrans.GetComponent<Image>().color = Color.grey;
+			}
 			if(chaData.Stories[0]) {
 				Transform iconDotTrans = storyBGTrans.FindChild("IconDot1");
 				if(iconDotTrans!=null) {
