@@ -227,8 +227,11 @@ public class UIComic : MonoBehaviour, IPointerClickHandler
         }
 
 		m_btnSkip.gameObject.SetActive(false);
-        audioBGM.volume = 0f;
-        audioBGM.Stop();
+        if (audioBGM != null)
+        {
+            audioBGM.volume = 0f;
+            audioBGM.Stop();
+        }
         StopCoroutine("AudioFaceIn");
         StopCoroutine("AudioFaceOut");
         Destroy(gameObject);
