@@ -16,7 +16,7 @@ public class UIGachaRoom : UIGacha
 
 
     /// <summary>
-    /// Only rooms that are unlocked or can be upgraded are eligible. It returns null when none
+    /// Only rooms that are locked or can be upgraded are eligible. It returns null when none
     /// qualify.
     /// </summary>
     RoomManager.RoomInfo _pickRoom()
@@ -30,7 +30,7 @@ public class UIGachaRoom : UIGacha
                 List<RoomManager.RoomInfo> pool = new List<RoomManager.RoomInfo>();
                 foreach (RoomManager.RoomInfo ri in roomlist)
                 {
-                    if (ri.m_isUnlocked || ri.IsUpgradeable())
+                    if (!ri.m_isUnlocked || ri.IsUpgradeable())
                     {
                         pool.Add(ri);
                     }
@@ -63,8 +63,8 @@ public class UIGachaRoom : UIGacha
                 RoomManager.RoomInfo rin = _pickRoom();
                 if (rin != null)
                 {
-                    // A room with m_isUnlocked false reaches this branch only through
-                    // IsUpgradeable; unlocking it counts as a win.
+                    // A room with m_isUnlocked false is still locked; unlocking it counts
+                    // as a win.
                     if (!rin.m_isUnlocked)
                     {
                         if (rm.Unlock(rin.m_index))

@@ -156,13 +156,17 @@ public class AfterRunTests
     [Fact]
     public void J29_RoomGachaSpendsKeysAndAwesomeOnAnUpgradeOpensRoomInfo()
     {
-        // The locked rooms are at the top level, so the spin can only upgrade one of the three open rooms.
+        // The other rooms are open at the top level, so the spin can only upgrade one of the three first rooms.
         var levels = new Dictionary<string, string>();
+        var ints = new Dictionary<string, int> { ["numCoins"] = 0, ["numKeys"] = 1000 };
         foreach (int r in new[] { 2, 4, 6, 7, 9, 12, 13, 14, 15, 18, 20, 21 })
+        {
             levels["LevelRoom_" + r] = "5";
+            ints["UnlockedRoom_" + r] = 1;
+        }
         var run = PlayRun.Start(RunToBanners + "click " + Over + "Banners/WinRoom\nwait 1\nclick UIGachaRoom(Clone)/SpinButton\nwait 1\n" +
             "click UIGachaRoom(Clone)/Result/AwesomeButton\nwait 1\nshow\nquit\n",
-            Save(new Dictionary<string, int> { ["numCoins"] = 0, ["numKeys"] = 1000 }, levels));
+            Save(ints, levels));
 
         Assert.Contains("UIGachaRoom(Clone)/Result/TextRepeat", run.Screen);
         string room = Regex.Match(run.Screen, @"UIGachaRoom\(Clone\)/Result/Name  \[Text\] (.+)").Groups[1].Value;
