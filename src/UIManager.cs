@@ -171,7 +171,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 	
 	public void DestroyAllUI(bool destroy = false)
 	{
-		for (int i = 0; i < this.transform.childCount; ++i)
+		for (int i = this.transform.childCount - 1; i >= 0; --i)
 		{
 			Transform child = this.transform.GetChild(i);
 			if (child == null)
