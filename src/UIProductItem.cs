@@ -69,9 +69,9 @@ public class UIProductItem : MonoBehaviour
             {
                 Debug.Log("UIProductItem, Buy, PurchaseConsumable: " + pid_ + " Succeeded Data: " + jsonData);
 
-                // Assumes contents_ is not null here, unlike the null check above. Only "Coins" is
+                // Checks contents_ for null here, like the null check above. Only "Coins" is
                 // granted; other content keys award nothing.
-                if (contents_.Count > 0)
+                if (contents_ != null && contents_.Count > 0)
                 {
                     // 코인증가
                     if (contents_.ContainsKey("Coins"))
