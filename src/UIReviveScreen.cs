@@ -52,7 +52,7 @@ public class UIReviveScreen : MonoBehaviour
             {
                 try
                 {
-                    DetaCoin = float.Parse(tx_OnlineValule);
+                    DetaCoin = float.Parse(tx_OnlineValule, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception)
                 {
