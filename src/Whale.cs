@@ -57,6 +57,7 @@ public class Whale : MonoBehaviour, Resettable
 
         transform.localPosition = m_initLocalPos;
         _sinking = false;
+        GetComponent<Collider2D>().enabled = true;
         Init();
     }
 
