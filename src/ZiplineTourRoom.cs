@@ -154,7 +154,7 @@ public class ZiplineTourRoom : RoomBase {
                 collider.enabled = false;
             }
 
-            var lister = Camera.main.GetComponent<AudioListener>();
+            var lister = obj.GetComponentInChildren<AudioListener>();
             if ( lister != null ) {
                 lister.enabled = false;
             }
