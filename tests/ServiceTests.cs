@@ -107,11 +107,14 @@ public class ServiceTests
             // Five minutes between the two starts.
             string prefs = Path.Combine(dir, "playerprefs.json");
             File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"" + since + "\"", "\"" + (since - 300) + "\""));
+            long before = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var second = PlayRun.Start("wait 2\nclick UIIntroScreen(Clone)\nwait 3\nshow\nquit\n", dir, proxy);
+            long after = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
+            // The rest counts from its start: 600 s less all the time since the death, less the seconds shown so far.
             Match m = Regex.Match(second.Screen, @"CharStage/Stage_102/LevelText  \[Text\] 00:(\d\d):(\d\d)");
             Assert.True(m.Success, "Hopper does not rest after the restart");
-            Assert.InRange(int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value), left - 300 - 60, left - 300 + 25);
+            Assert.InRange(int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value), 300 - (after - since) - 7, 300 - (before - since));
             Assert.DoesNotContain("NetworkManager get time error", first.Log + second.Log);
         }
         finally
