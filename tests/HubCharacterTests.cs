@@ -91,6 +91,16 @@ public class HubCharacterTests
     }
 
     [Fact]
+    public void J06_WhenTheChosenCharacterRestsAUsableOneIsStagedAndPlays()
+    {
+        PlayRun run = PlayRun.Start(ToHub + Play + "quit\n",
+            Save("\"key_last_char_index\": 101, \"SelectedCharacterIndex\": 101", "101:300:1000"));
+
+        Assert.Matches(@"CustomEvent StartGame_10[23]_", run.Log);
+        Assert.DoesNotContain("Exception", run.Log);
+    }
+
+    [Fact]
     public void J08_CooldownCountsDownWithTimeAway_WakesFreeThenByVideo()
     {
         PlayRun run = PlayRun.Start(ToHub + "show\n" + Tube(101) + "show\npause 3\nwait 0.1\nshow\n" + WakeUp + "show\n" +
