@@ -162,10 +162,10 @@ public class CharacterManager : Singleton<CharacterManager> {
             // would index past the array, and float.Parse throws on a non-numeric entry or a
             // missing ColdDownTime attribute.
             if (_cdVals.Length == 3 && characterInfo.RarityLevel_ > 0) {
-                characterInfo.m_coldDownPresetTime = float.Parse(_cdVals[characterInfo.RarityLevel_ - 1]);
+                characterInfo.m_coldDownPresetTime = float.Parse(_cdVals[characterInfo.RarityLevel_ - 1], System.Globalization.CultureInfo.InvariantCulture);
             }
             else {
-                characterInfo.m_coldDownPresetTime = float.Parse(chracterElement.GetAttribute("ColdDownTime"));
+                characterInfo.m_coldDownPresetTime = float.Parse(chracterElement.GetAttribute("ColdDownTime"), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             characterInfo._originStory = chracterElement.GetAttribute("Lore1");
@@ -231,7 +231,7 @@ public class CharacterManager : Singleton<CharacterManager> {
 
                 foreach (XmlElement levelNode in iNode.ChildNodes) {
                     string key = levelNode.GetAttribute("Key");
-                    float val = float.Parse(levelNode.GetAttribute("Value"));
+                    float val = float.Parse(levelNode.GetAttribute("Value"), System.Globalization.CultureInfo.InvariantCulture);
                     // Dictionary.Add throws on a duplicate Key within one skill level.
                     sklLvl.m_skillAttributes.Add(key, val);
                 }

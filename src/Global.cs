@@ -225,7 +225,7 @@ public class Global : MonoBehaviour
         if (nodeValue != null)
         {
             float value = 0f;
-            if (float.TryParse(nodeValue.FirstChild.Value.ToString(), out value))
+            if (float.TryParse(nodeValue.FirstChild.Value.ToString(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
             {
                 return value;
             }

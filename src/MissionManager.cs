@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;//字典
 using System;
 using System.Text;
+using System.Globalization;
 
 public class MissionManager : MonoBehaviour {
 
@@ -244,7 +245,7 @@ public class MissionManager : MonoBehaviour {
             string cooldownDuration = Yodo1SDK.OnlineValue("CooldownDuration");
             if (!string.IsNullOrEmpty(cooldownDuration))
             {
-                float.TryParse(cooldownDuration, out COOLDOWN_DURATION);
+                float.TryParse(cooldownDuration, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out COOLDOWN_DURATION);
             }
 
             GameObject objNode = new GameObject("MissionCounters");
@@ -1325,11 +1326,11 @@ public class MissionManager : MonoBehaviour {
                         }
                         else if (goalSubNode.Name.Equals("MinF"))
                         {
-                            pMission._missionParams._goal.minf = float.Parse(goalSubNode.FirstChild.Value);
+                            pMission._missionParams._goal.minf = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else if (goalSubNode.Name.Equals("MaxF"))
                         {
-                            pMission._missionParams._goal.maxf = float.Parse(goalSubNode.FirstChild.Value);
+                            pMission._missionParams._goal.maxf = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else if (goalSubNode.Name.Equals("MinY"))
                         {
@@ -1357,21 +1358,21 @@ public class MissionManager : MonoBehaviour {
                             // types; other types ignore them.
                             RoDMCloseBrushWithLaser ml = pMission as RoDMCloseBrushWithLaser;
                             if (ml != null)
-                                ml.Distance = float.Parse(goalSubNode.FirstChild.Value);
+                                ml.Distance = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
 
                             RoDMCloseBrushWithFireBall mf = pMission as RoDMCloseBrushWithFireBall;
                             if (mf != null)
-                                mf.Distance = float.Parse(goalSubNode.FirstChild.Value);
+                                mf.Distance = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else if (goalSubNode.Name.Equals("LastingTime"))
                         {
                             RoDMCloseBrushWithLaser ml = pMission as RoDMCloseBrushWithLaser;
                             if (ml != null)
-                                ml.LastingTime = float.Parse(goalSubNode.FirstChild.Value);
+                                ml.LastingTime = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
 
                             RoDMCloseBrushWithFireBall mf = pMission as RoDMCloseBrushWithFireBall;
                             if (mf != null)
-                                mf.LastingTime = float.Parse(goalSubNode.FirstChild.Value);
+                                mf.LastingTime = float.Parse(goalSubNode.FirstChild.Value, CultureInfo.InvariantCulture);
                         }
                         else
                         {

@@ -314,7 +314,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 
             ToturialControlPopupInfo toturialControlPopupInfo = new ToturialControlPopupInfo ();
             toturialControlPopupInfo.m_roomIndex = int.Parse (element.GetAttribute ("RoomIndex"));
-            toturialControlPopupInfo.m_delayTime = float.Parse (element.GetAttribute ("DelayTime"));
+            toturialControlPopupInfo.m_delayTime = float.Parse (element.GetAttribute ("DelayTime"), System.Globalization.CultureInfo.InvariantCulture);
             toturialControlPopupInfo.m_title = element.GetAttribute ("PopupTitle");
             toturialControlPopupInfo.m_animationName = element.GetAttribute ("AnimationName");
             // A repeated RoomIndex overwrites the earlier entry, so the last one in the file wins.

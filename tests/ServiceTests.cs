@@ -80,6 +80,16 @@ public class ServiceTests
     }
 
     [Fact]
+    public void J23_InACommaDecimalLocale_TheCoinReviveStillCostsOneAndAHalfTimesTheRunsCoins()
+    {
+        var run = PlayRun.Start(Play + "wait 14\n" + string.Concat(Enumerable.Repeat("wait 1\nshow\n", 12)) + "quit\n",
+            Save(104, "video_ready=no\n", new Dictionary<string, int> { ["numCoins"] = 500 }), new Dictionary<string, string> { ["LC_ALL"] = "de_DE.UTF-8" });
+
+        string offer = run.Screen.Split("-- screen at").First(s => s.Contains(Revive + "CoinBanner/PayCoinButton/Cost"));
+        Assert.Equal((int)Math.Ceiling(1.5 * Int(offer, @"RunStats/Copper  \[Text\] (\d+)")), Int(offer, @"PayCoinButton/Cost  \[Text\] (\d+)"));
+    }
+
+    [Fact]
     public void J26_InChinaAnInterstitialFollowsTheScoreTally()
     {
         var run = PlayRun.Start(Play + "wait 20\nquit\n", Save(102, "china_region=yes\n", new Dictionary<string, int> { ["numCoins"] = 0 }));
