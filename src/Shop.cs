@@ -178,8 +178,8 @@ public class Shop : MonoBehaviour {
         removeAdsTip.SetActive(bReMoveAds);
 
         var contents = ProductData.FindContents(product.productId);
-        // Packs without a "Coins" entry show an empty count rather than 0.
-        if (contents.ContainsKey("Coins"))
+        // Packs without contents or a "Coins" entry show an empty count rather than 0.
+        if (contents != null && contents.ContainsKey("Coins"))
         {
             popupCoins.text = string.Format("{0:N0}", contents["Coins"]) + " " + TextHelper.Text("TXT_COINS");
         }

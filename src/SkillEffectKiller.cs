@@ -46,14 +46,14 @@ public class SkillEffectKiller : SkillCombo
 
 	/// <summary>
 	/// Start is re-run if Launch arrives before Unity called Start, so m_host is set. A second call
-	/// while launched does nothing; outside an effective room nothing is scheduled.
+	/// while launched or waiting to launch does nothing; outside an effective room nothing is scheduled.
 	/// </summary>
 	public void Launch()
 	{
 		if (m_host == null) {
 			Start ();
 		}
-		if(m_isLaunch)
+		if(m_isLaunch || IsInvoking("OnLaunch"))
 		{
 			return;
 		}
