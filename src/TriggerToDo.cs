@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Base class for one-shot actions. Subclasses implement OnTriggerToDo, which runs when a contact's
-/// tag is in m_targetTags.
+/// Base class for trigger actions. Subclasses implement OnTriggerToDo, which runs on every contact
+/// whose tag is in m_targetTags.
 /// </summary>
 public abstract class TriggerToDo : MonoBehaviour
 {
