@@ -82,12 +82,9 @@ public class SkillGodMode : SkillBase
 			return;
 		}
 		m_counter++;
+		// Entering the final room sets the slow point for that room.
 		if (m_counter == m_roomCout) {
-			Room curRoom = Helper.GetGameController().GetActiveRoom();
-			if (curRoom) {
-				m_slowPos = curRoom.GetNextRoomPosition();
-				m_slowPos.x -= m_slowDiantance;
-			}
+			SetSlowPos();
 		}
 		m_direction = DirectionNormal;
 		
@@ -183,11 +180,7 @@ public class SkillGodMode : SkillBase
 			// The slow point is set during the sprint into the final room, m_slowDiantance before
 			// the next room's position.
 			if (m_counter >= m_roomCout - 1) {
-				Room curRoom = Helper.GetGameController().GetActiveRoom();
-				if (curRoom) {
-					m_slowPos = curRoom.GetNextRoomPosition();
-					m_slowPos.x -= m_slowDiantance;
-				}
+				SetSlowPos();
 			}
 			m_boostForward = SingletonBehaviour<AudioManager>.Instance().Play(m_audioBoostForward, transform, true);
 		}
@@ -262,6 +255,15 @@ public class SkillGodMode : SkillBase
 			m_curRoom = SingletonBehaviour<GameController>.Instance().GetActiveRoom();
 		}
 		SetState(eState.STATE_SPRINT);
+	}
+	
+	private void SetSlowPos()
+	{
+		Room curRoom = Helper.GetGameController().GetActiveRoom();
+		if (curRoom) {
+			m_slowPos = curRoom.GetNextRoomPosition();
+			m_slowPos.x -= m_slowDiantance;
+		}
 	}
 	
 	private void SlowDown() {
