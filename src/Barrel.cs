@@ -209,12 +209,7 @@ public class Barrel : MonoBehaviour
     {
         if (!Launch(m_launchSpeed))
             return false;
-        m_timer = 0f;
-        m_warningIntervalTimer = 0f;
-        m_curWarningInterval = kWarningInterval;
-        m_warningFlag = 1;
-        m_renderer.SetActive(true);
-        m_warning.SetActive(false);
+        ResetWarning();
         return true;
     }
 
@@ -326,6 +321,12 @@ public class Barrel : MonoBehaviour
     public void Reset()
     {
         m_curState = eState.kIdle;
+        ResetWarning();
+    }
+
+    // The launch timer and the blink start over, with the barrel sprite shown.
+    void ResetWarning()
+    {
         m_curWarningInterval = kWarningInterval;
         m_timer = 0f;
         m_warningIntervalTimer = 0f;
