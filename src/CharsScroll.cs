@@ -396,9 +396,6 @@ public class CharsScroll : MonoBehaviour, IEventSystemHandler, IBeginDragHandler
     {
         if (m_curSelectedChar != null)
         {
-            // The skin id is stored in m_skillID.
-            m_curSelectedChar.CharacterInfo.m_skillID = skinId;
-
             if (onShowCharInfo != null)
             {
                 onShowCharInfo(m_curSelectedChar.CharacterInfo);

@@ -56,10 +56,14 @@ public class HubCharacterTests
     [Fact]
     public void J06_LastPickIsStaged_TapAndDragPickAnother_PanelSwitches_PlayRunsThePickedOne()
     {
-        PlayRun run = PlayRun.Start(ToHub + "show\n" + Tube(101) + "show\n" +
+        // Hopper owns his second skin; a tap on it keeps his skill (102) and its level.
+        string save = Save("\"key_last_char_index\": 102, \"CharacterSkill_102\": 3");
+        string prefs = Path.Combine(save, "playerprefs.json");
+        File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"strings\": {  }", "\"strings\": { \"CharacterSkin_102\": \"1,1,0,0,0\" }"));
+        PlayRun run = PlayRun.Start(ToHub + "show\nclick " + Info + "Skins/Skin2\nwait 1\n" + Tube(101) + "show\n" +
             "drag MainRoom(Clone)/CharsScroll -5.7\nwait 1\nshow\n" +
             "click " + Info + "SwitchButton\nwait 1\nshow\nclick MainRoom(Clone)/UI/MissionInfo/CloseButton\nwait 1\n" +
-            Play + "show\nquit\n", Save("\"key_last_char_index\": 102"));
+            Play + "show\nquit\n", save);
         string[] s = Screens(run);
 
         Assert.Contains("CharStage/Stage_102/Hopper(Clone)", s[0]);
@@ -75,6 +79,9 @@ public class HubCharacterTests
         Assert.Matches(@"(?m)^Flappy\(Clone\)  \[SkeletonAnimation\]", s[4]);
         Assert.DoesNotContain("UIMain(Clone)/PlayButton", s[4]);
         Assert.Equal(103, Pref(run, "key_last_char_index"));
+        Assert.Equal(1, Pref(run, "CharacterSelectedSkin_102"));
+        Assert.Equal(3, Pref(run, "CharacterSkill_102"));
+        Assert.Equal(-1, Pref(run, "CharacterSkill_1"));
         Assert.DoesNotContain("Exception", run.Log);
     }
 
