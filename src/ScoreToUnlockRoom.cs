@@ -214,10 +214,8 @@ public class ScoreToUnlockRoom : MonoBehaviour
             m_textScoreNeeded.text = string.Format("{0:N0} {1}", Mathf.Max(0, maxValue - tempScore), TextHelper.Text("TXT_UNTIL_NEXT_ROOM"));
 
             int lastScore = 0;
-            // The running total is read back from the label. If the label holds text int.TryParse
-            // cannot read (for example a formatted number with separators), lastScore becomes 0
-            // and the total restarts from addScore.
-            int.TryParse(uiGameOver.m_textLevelScore.text, out lastScore);
+            // The running total is read back from the label, in the format SetNumFormat writes it.
+            int.TryParse(uiGameOver.m_textLevelScore.text, System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out lastScore);
             uiGameOver.m_textLevelScore.text = Utility.SetNumFormat(lastScore + addScore);
             Animator textL = uiGameOver.m_textLevelScore.GetComponent<Animator>();
             textL.Play("ScoreTextStart");
