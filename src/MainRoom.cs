@@ -380,28 +380,23 @@ public class MainRoom : Room {
 			character.RefreshSkin(info.SelectedSkinIndex);
 		}
 
-		if (m_characterInfo.m_isColdDown)
+		if(m_mainCapsule != null)
 		{
-			if(m_mainCapsule != null)
+			if (m_characterInfo.m_isColdDown)
 			{
-				if (m_characterInfo.m_isColdDown)
-				{
-					m_mainCapsule.Cooldown();
-					// The handlers are subscribed only while the character is resting. The inner
-					// else branch cannot run because the outer check already requires
-					// m_isColdDown.
-					m_characterInfo.OnCoolDownUpdate += OnCoolDownUpdate;
-					m_characterInfo.OnCoolDownEnd += OnCoolDownEnd;
-				}
-				else
-				{
-					m_characterInfo.OnCoolDownUpdate -= OnCoolDownUpdate;
-					m_characterInfo.OnCoolDownEnd -= OnCoolDownEnd;
-					m_mainCapsule.ClearCooldown();
-				}
+				m_mainCapsule.Cooldown();
+				// The handlers are subscribed only while the character is resting.
+				m_characterInfo.OnCoolDownUpdate += OnCoolDownUpdate;
+				m_characterInfo.OnCoolDownEnd += OnCoolDownEnd;
+			}
+			else
+			{
+				m_characterInfo.OnCoolDownUpdate -= OnCoolDownUpdate;
+				m_characterInfo.OnCoolDownEnd -= OnCoolDownEnd;
+				m_mainCapsule.ClearCooldown();
 			}
 		}
-		else if(m_speechBubble != null && m_speechBubble.gameObject.activeInHierarchy)
+		if(!m_characterInfo.m_isColdDown && m_speechBubble != null && m_speechBubble.gameObject.activeInHierarchy)
 		{
 			m_speechBubble.gameObject.SetActive (false);
 		}
