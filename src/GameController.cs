@@ -90,6 +90,7 @@ public class GameController : SingletonBehaviour<GameController>
 	}
 	private float lastNormalReviveTime = 0.0f;
 	private bool startReviveAnimation = false;
+	private bool startTutorialRevive = false;
 
 	public bool Init()
 	{
@@ -366,7 +367,9 @@ public class GameController : SingletonBehaviour<GameController>
 				info.EnablePause();
 			}
 			
-		} else if (m_currentGameState == eGameState.REVIVE_FOR_TUTORIAL) {
+		} else if (m_currentGameState == eGameState.REVIVE_FOR_TUTORIAL && startTutorialRevive) {
+			// The setup runs once; the state stays until the popup is clicked.
+			startTutorialRevive = false;
 			// ReloadActiveRoom enters the room again, which would count it twice; this decrement
 			// offsets that. The reaper and skill branches do the same.
 			m_enteredRoomCount--;
@@ -1695,6 +1698,7 @@ public class GameController : SingletonBehaviour<GameController>
 		ResetCoinsEnterRoom();
 		this.ReviveGame (false);
 		SetGameState(eGameState.REVIVE_FOR_TUTORIAL);
+		startTutorialRevive = true;
 		// A repeat tutorial death restores the score from the last reset. The first death restores
 		// it from room entry and sets that as the new reset point.
 		if (roomInfo.IsRevivedTutorial) {

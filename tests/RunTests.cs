@@ -56,13 +56,16 @@ public class RunTests
     [Fact]
     public void J13_DeathRewindsARoomNotYetPassed_AndEndsTheRunInAPassedOne()
     {
-        const string input = PlayRun.ToHub + Play + "wait 12\nshow\nquit\n";
-        PlayRun fresh = PlayRun.Start(input, Save("\"UnlockedRoom_1\":1"));
-        PlayRun passed = PlayRun.Start(input, Save("\"UnlockedRoom_1\":1,\"_RoomInfo_1_IsPlayed_\":1"));
+        const string input = PlayRun.ToHub + Play + "wait 12\nshow\n";
+        PlayRun fresh = PlayRun.Start(input + "click UITeachInRoom(Clone)\nwait 0.5\n" + Pause +
+            "click UIManager/MissionsUIPauseScreen__Root__/MissionsUIPauseScreen(Clone)/AbortButton\nwait 3\nquit\n", Save("\"UnlockedRoom_1\":1"));
+        PlayRun passed = PlayRun.Start(input + "quit\n", Save("\"UnlockedRoom_1\":1,\"_RoomInfo_1_IsPlayed_\":1"));
 
         // With no input the first laser kills the runner.
         Assert.Contains("UITeachInRoom(Clone)/Message  [Text] Tap to jump over the lasers", fresh.Screen);
         Assert.DoesNotContain("UIGameOver", fresh.Screen);
+        // The rewound room is rebuilt once while the lesson is up, so the aborted run counts one room entered.
+        Assert.Matches("\"data_enter_rooms\": 1\\b", fresh.Prefs);
         Assert.Contains("UIGameOver(Clone)/Score", passed.Screen);
         Assert.DoesNotContain("UITeachInRoom", passed.Screen);
     }
