@@ -323,7 +323,7 @@ public class RoomGallery : MonoBehaviour {
 				SetSelectButton(false);
 			} else {
 				SetSelectButton(true);
-				lastRoomIndex = CurrentRoomInfo.m_index;
+				lastRoomIndex = m_scroll.CurrentSelected.index;
 			}
 		}
 	}

@@ -41,16 +41,19 @@ public class GalleryMissionTests
         // Nine cells (7 apart) to the right of the Chase Room lies the Boxing Ring; each drag, also one after a drag, lands where it ends.
         var run = PlayRun.Start(ToHub + "click UIMain(Clone)/GalleryButton\nwait 1\n" +
             "drag " + Gallery + "ScrollView -77\nwait 2\nshow\ndrag " + Gallery + "ScrollView 63\nwait 2\nshow\n" +
+            "key Escape\nwait 2\nclick UIMain(Clone)/GalleryButton\nwait 2\nshow\n" +
             "click UIMain(Clone)/SelectRoomButton\nwait 3\nshow\nquit\n", TutorialDoneSave());
         string[] screens = run.Screen.Split("-- screen");
         Assert.Contains("Info/Desc  [Text] The Boxing Ring", screens[1]);
         Assert.Contains("UIMain(Clone)/SelectRoomButton", screens[1]);
         Assert.Contains("Info/Desc  [Text] The Chase Room", screens[2]);
-        Assert.DoesNotContain("SelectRoomButton", screens[3]);
-        Assert.Contains("UIMain(Clone)/GalleryButton", screens[3]);
+        // Left with the back key, the gallery opens again on the room it showed last.
+        Assert.Contains("Info/Desc  [Text] The Chase Room", screens[3]);
+        Assert.DoesNotContain("SelectRoomButton", screens[4]);
+        Assert.Contains("UIMain(Clone)/GalleryButton", screens[4]);
         // The chosen room is the one loaded next to the lab.
-        Assert.Contains("\nChaseRoom(Clone)/", screens[3]);
-        Assert.DoesNotContain("\nLaserRoom(Clone)/", screens[3]);
+        Assert.Contains("\nChaseRoom(Clone)/", screens[4]);
+        Assert.DoesNotContain("\nLaserRoom(Clone)/", screens[4]);
     }
 
     [Fact]
