@@ -36,13 +36,12 @@ public class RoomGallery_ScrollView : MonoBehaviour, IEventSystemHandler, IBegin
 	RoomGallery_RoomCell currentSelectedCelll;
 	public RoomGallery_RoomCell CurrentSelected {
 		get { return currentSelectedCelll; }
-		// A null value fails once the old lock-on is cleared. Setting the same cell refreshes its
-		// lock-on without firing onRoomUpdate.
+		// A null value fails once the old lock-on is cleared. Setting the same cell keeps its
+		// lock-on and does not fire onRoomUpdate.
 		set {
-			if(currentSelectedCelll!=null)
-				currentSelectedCelll.IsLockon = false;
-
 			if(value != currentSelectedCelll) {
+				if(currentSelectedCelll!=null)
+					currentSelectedCelll.IsLockon = false;
 				currentSelectedCelll = value;
 				currentSelectedCelll.IsLockon = true;
 
