@@ -220,20 +220,19 @@ public class UIComic : MonoBehaviour, IPointerClickHandler
 
     void OnCompleted()
     {
-        if (onComplete != null)
-        {
-            // The callback runs before this object's music stops and the object is destroyed.
-            onComplete();
-        }
-
 		m_btnSkip.gameObject.SetActive(false);
         if (audioBGM != null)
         {
-            audioBGM.volume = 0f;
             audioBGM.Stop();
+            audioBGM.volume = Global.IsMuteMusic ? 0 : 1;
         }
         StopCoroutine("AudioFaceIn");
         StopCoroutine("AudioFaceOut");
+        if (onComplete != null)
+        {
+            // The callback runs after this object's music stops, so music it starts keeps playing.
+            onComplete();
+        }
         Destroy(gameObject);
     }
 

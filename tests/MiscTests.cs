@@ -44,6 +44,8 @@ public class MiscTests
         Assert.Contains("MissionsOptionScreen(Clone)", s[4]);
         Assert.DoesNotContain("UIComic", s[5]);
         Assert.Contains("MissionsOptionScreen(Clone)/IntroButton", s[5]);
+        // The music that played before the replay plays again.
+        Assert.Matches(@"\nGlobal +\[AudioSource\] BGM_MAIN\r?\n", "\n" + s[5]);
         Assert.DoesNotContain("Exception", run.Log);
     }
 
