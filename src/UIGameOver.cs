@@ -210,6 +210,7 @@ public class UIGameOver : MonoBehaviour
         m_bonusScore = 0;
 
         m_animSpeedUp = false;
+        isSendNotification = false;
         baseScoreFinishTime = 0;
         bonusScoreFinishTime = 0;
         
@@ -1364,8 +1365,7 @@ public class UIGameOver : MonoBehaviour
                     if (text != null)
                     {
                         string timeString = Utility.ConvertTime(sGlobal_.GetGiftCooldownTimer());
-                        // Reminders are sent at most once for each instance of this screen,
-                        // because isSendNotification is never reset.
+                        // Reminders are sent at most once for each game over; Init clears the flag.
                         isReceiveNotification = PlayerPrefsX.GetBool("AcceptFreePrizeNotification");
                         if (isReceiveNotification && !isSendNotification)
                         {

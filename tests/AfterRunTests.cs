@@ -110,13 +110,16 @@ public class AfterRunTests
     public void J25_FreeGiftOnlyWhenTheCooldownHasEnded()
     {
         // Second gift: its cooldown is FreeGiftCooldown2 = 1800 s from the last claim.
-        var cooling = PlayRun.Start(RunToBanners + "show\nquit\n", Save(new Dictionary<string, int> { ["numCoins"] = 0, ["FreeGiftTime"] = 2 },
+        // While it cools, each game over of the session schedules the reminders again.
+        var cooling = PlayRun.Start(RunToBanners + "show\nclick " + Over + "PlayAgainButton\nwait 2\nclick UIMain(Clone)/PlayButton\nwait 20\nquit\n",
+            Save(new Dictionary<string, int> { ["numCoins"] = 0, ["FreeGiftTime"] = 2, ["AcceptFreePrizeNotification"] = 1 },
             new Dictionary<string, string> { ["LastFreeGiftTimeSpan"] = Now(300) }));
         var ended = PlayRun.Start(RunToBanners + "show\nquit\n", Save(new Dictionary<string, int> { ["numCoins"] = 0, ["FreeGiftTime"] = 2 },
             new Dictionary<string, string> { ["LastFreeGiftTimeSpan"] = Now(1900) }));
 
         Assert.Contains(Over + "Banners/FreeGiftCD/Cooldown  [Text] Next free gift in 00:2", cooling.Screen);
         Assert.DoesNotContain(Over + "Banners/FreeGift ", cooling.Screen);
+        Assert.Equal(2, Regex.Matches(cooling.Log, "notification 1 scheduled").Count);
         Assert.Contains(Over + "Banners/FreeGift  [Text] FREE GIFT", ended.Screen);
         Assert.DoesNotContain(Over + "Banners/FreeGiftCD", ended.Screen);
     }
