@@ -706,10 +706,9 @@ public class MissionManager : MonoBehaviour {
         }
 
         m_newsNum++;
-        // The just-completed mission enters cooldown first, and then the same tick lowers every
-        // cooling mission, including this one.
-        AddMissionCooldownPeriod(counter.m_id);//添加冷却项
+        // The cooling missions are lowered first, so the just-completed one keeps its full period.
         DispatchCooldownPeriod(1);//更新冷却中的任务
+        AddMissionCooldownPeriod(counter.m_id);//添加冷却项
         switch (SingletonBehaviour<GameController>.Instance().GetCurrentGameState())
         {
             case GameController.eGameState.REVIVE_FOR_SKILL://技能复活状态
