@@ -195,6 +195,7 @@ public class GodModeBase : SkillBase {
 		if (m_isEffective == false && !m_isUsed) {
 			m_isEffective = true;
 			m_isUsed = true;
+			m_counter = 0;
 			m_startPos = transform.position;
 			m_host.SetState(CharacterBase.eCharacterState.STATE_GOD);
 			MissionManager.OnEvent(MissionEvent.TriggerSkill, 1);
