@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -57,9 +58,9 @@ public class HubCharacterTests
     public void J06_LastPickIsStaged_TapAndDragPickAnother_PanelSwitches_PlayRunsThePickedOne()
     {
         // Hopper owns his second skin; a tap on it keeps his skill (102) and its level.
-        string save = Save("\"key_last_char_index\": 102, \"CharacterSkill_102\": 3");
-        string prefs = Path.Combine(save, "playerprefs.json");
-        File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"strings\": {  }", "\"strings\": { \"CharacterSkin_102\": \"1,1,0,0,0\" }"));
+        string save = AfterRunTests.Save(new Dictionary<string, int> { ["IsCharacterInitUnlocked"] = 1, ["CurrentOwnedCharacter_101"] = 1,
+            ["CurrentOwnedCharacter_102"] = 1, ["CurrentOwnedCharacter_103"] = 1, ["key_last_char_index"] = 102, ["CharacterSkill_102"] = 3 },
+            new Dictionary<string, string> { ["CharacterSkin_102"] = "1,1,0,0,0" });
         PlayRun run = PlayRun.Start(ToHub + "show\nclick " + Info + "Skins/Skin2\nwait 1\n" + Tube(101) + "show\n" +
             "drag MainRoom(Clone)/CharsScroll -5.7\nwait 1\nshow\n" +
             "click " + Info + "SwitchButton\nwait 1\nshow\nclick MainRoom(Clone)/UI/MissionInfo/CloseButton\nwait 1\n" +
