@@ -294,10 +294,10 @@ public class MissionDataCounter : MonoBehaviour
 
 	public virtual void OnGetEvent(MissionEvent evt, object data)
 	{
-		if (m_keyEvent == evt)
+		if (m_keyEvent == evt || (evt == MissionEvent.RunEnd && m_countType == CountType.OnRun))
 		{
 			// is type match:
-        	if (m_keyEvent == MissionEvent.RunEnd && m_countType == CountType.OnRun)
+        	if (evt == MissionEvent.RunEnd && m_countType == CountType.OnRun)
         	{
         		// clear count num for one_run type:
         		m_countNum = 0;
