@@ -69,6 +69,7 @@ public class GameController : SingletonBehaviour<GameController>
 	private bool _slowmo = false;
 	private float _slowmodelayTimer = 0.0f;
 	private float _slowmolengthTimer = 0.0f;
+	private bool _slowmoApplied = false;
 	private GameObject m_speedTrailVFX;
 	private UIScientistBottomMessage m_uiScientistMessageForRewindTutorial = null;
 	private UITeachInRoom m_uiTeachInRoom = null;
@@ -511,14 +512,15 @@ public class GameController : SingletonBehaviour<GameController>
 			else
 			{
 				// With no delay the timer starts at zero or below, so this branch runs on every
-				// frame while _slowmo is set. The ratio is applied again each frame until the
-				// length timer below clears _slowmo.
-				if (_slowmodelayTimer <= 0.0f)
+				// frame while _slowmo is set. The ratio is applied on the first of those frames
+				// only, so the length timer below can run out.
+				if (_slowmodelayTimer <= 0.0f && !_slowmoApplied)
 				{
 					if (_deathEffectParams.slowmoLength > 0.0f && _deathEffectParams.slowmoRatio > 0.0f)
 					{
 						Time.timeScale *= _deathEffectParams.slowmoRatio;
 						_slowmolengthTimer = _deathEffectParams.slowmoLength;
+						_slowmoApplied = true;
 						
 						Debug.Log("GameController, Update-2, Set Time Scale: " + Time.timeScale);
 					}
@@ -912,6 +914,7 @@ public class GameController : SingletonBehaviour<GameController>
 		
 		if (_deathEffectParams.slowmo) {
 			_slowmo = true;
+			_slowmoApplied = false;
 			_slowmodelayTimer = _deathEffectParams.slowmoDelay;
 			_slowmolengthTimer = _deathEffectParams.slowmoLength;
 		} else {
