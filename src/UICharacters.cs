@@ -225,8 +225,11 @@ public class UICharacters : MonoBehaviour {
 		
 		// Revive path: clears the cooldown, then charges either the free revive or m_reviveCost
 		// gold, whichever applies. Example: with m_reviveCost 100 and no free revive,
-		// AddCoin(-100) runs.
+		// AddCoin(-100) runs; with less than 100 gold nothing happens.
 		if (characterInfo.m_coldDownRemainingTime > 0) {
+			if (!characterManager.FreeRegen && Helper.GetCoin() < m_reviveCost) {
+				return;
+			}
 			characterInfo.ClearColdDown();
 			//Event
 			PlayerEventParam playerEventParam = new PlayerEventParam();
