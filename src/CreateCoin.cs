@@ -53,16 +53,16 @@ public class CreateCoin : MonoBehaviour
 
 	public void TakeEffect() {
 		
-		// Only the first call copies the character's skill settings and switches the launcher on;
-		// later calls just re-enable bursts.
+		// Only the first call copies the character's skill settings; every call switches the
+		// launcher on again, as LoseEffect switches it off.
 		if (m_launcher == null)
 		{
 			Init();
 			m_launcher	= GetComponent<Launcher>();
-			if ( m_launcher != null )
-			{
-				m_launcher.SetON();
-			}
+		}
+		if ( m_launcher != null )
+		{
+			m_launcher.SetON();
 		}
 		m_isEffective = true;
 	}

@@ -49,15 +49,15 @@ public class SkillCreateCoin : SkillBase
 
     public void TakeEffect()
     {
-        // The Launcher is looked up and switched on only once; later calls just set the flag
-        // again.
+        // The Launcher is looked up once and switched on again on every call, as LoseEffect
+        // switches it off.
         if (m_launcher == null)
         {
             m_launcher = GetComponent<Launcher>();
-            if (m_launcher != null)
-            {
-                m_launcher.SetON();
-            }
+        }
+        if (m_launcher != null)
+        {
+            m_launcher.SetON();
         }
 
         // If there is no Launcher this still turns the skill on, and Update would then fail on the
