@@ -272,8 +272,8 @@ public class RoomGallery_ScrollView : MonoBehaviour, IEventSystemHandler, IBegin
 				if(cell!=null) {
 					// Reads m_roomInfoList by cell index, so the list must still hold at least as
 					// many rooms as there are cells.
-					cell.RoomInfo		= m_roomInfoList[cell.index];
 					cell.Reset();
+					cell.RoomInfo		= m_roomInfoList[cell.index];
 				}
 			}
 		}
