@@ -36,6 +36,7 @@ public class RandomInstantiateCharacterWithSkin : MonoBehaviour
 			// Untagging the collider keeps checks that compare the Player tag from treating this
 			// copy as the player.
 			cb.CCollider.tag = "Untagged";
+			cb.RefreshSkin(characterAndSkin.m_skin);
 		}
 		
 	}
